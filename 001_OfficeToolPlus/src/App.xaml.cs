@@ -1,5 +1,7 @@
 using OfficeToolPlus.Core;
 using OfficeToolPlus.Core.Helper;
+using OfficeToolPlus.Functions.Logger;
+using OfficeToolPlus.Functions.TaskScheduler;
 using OfficeToolPlus.Modules.AboutPage;
 using OfficeToolPlus.Modules.Activate;
 using OfficeToolPlus.Modules.Deploy;
@@ -13,6 +15,7 @@ using OfficeToolPlus.Modules.PreferenceEditor;
 using OfficeToolPlus.Modules.SettingsPage;
 using OfficeToolPlus.Modules.Task;
 using OfficeToolPlus.Modules.Tools;
+using OfficeToolPlus.Services.Interfaces;
 using OfficeToolPlus.Views;
 using Prism.DryIoc;
 using Prism.Ioc;
@@ -52,6 +55,12 @@ namespace OfficeToolPlus
             }
             Application.Current.Shutdown();
             return null;
+        }
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.Register<ILogger, StringLogger>();
+            containerRegistry.RegisterInstance<ITaskScheduleService>(SchedulerService.Instance);
+            containerRegistry.RegisterDialogWindow<DialogWindow>();
         }
         protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
         {

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using OfficeToolPlus.Core.Helpers;
 using OfficeToolPlus.Export;
 
 namespace OfficeToolPlus.Office

@@ -1,4 +1,3 @@
-using OfficeToolPlus.Resources;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,7 @@
+using System;
 using System.Windows;
 using System.Windows.Shell;
+using OfficeToolPlus.ViewModels;
 namespace OfficeToolPlus.Views
 {
     public partial class MainWindow:Window
@@ -7,6 +9,8 @@ namespace OfficeToolPlus.Views
         public MainWindow()
         {
             InitializeComponent();
+            Loaded += (_, _) => ((MainWindowViewModel)DataContext).WindowLoaded.Execute();
+            Closed += (_, _) => (DataContext as IDisposable)?.Dispose();
         }
     }
 }

@@ -10,15 +10,23 @@ namespace OfficeToolPlus.Functions.Logger
         /// </summary>
         private static readonly List<LogData> logDatas = new List<LogData>();
 
+        /// <summary>
+        /// While a command-line mode runs, each entry is also written to standard output, one line
+        /// in the format of GetLogs.
+        /// </summary>
+        public static bool WriteToConsole { get; set; }
+
         public void LogMessage(LogLevel logLevel, string Action, string Message)
         {
-            logDatas.Add(new LogData
+            var data = new LogData
             {
                 DateTime = System.DateTime.Now,
                 LogLvel = logLevel,
                 Action = Action,
                 LogMessage = Message
-            });
+            };
+            logDatas.Add(data);
+            if (WriteToConsole) System.Console.WriteLine(Format(data));
         }
 
         public string GetLogs()
@@ -28,11 +36,16 @@ namespace OfficeToolPlus.Functions.Logger
 
             foreach (var data in logDatas)
             {
-                // The "s" format writes sortable local time, for example 2020-05-01T13:45:00.
-                logs += $"{data.DateTime:s}\t{data.LogLvel}\t{data.Action}\t{data.LogMessage}\n";
+                logs += Format(data) + "\n";
             }
 
             return logs;
+        }
+
+        private static string Format(LogData data)
+        {
+            // The "s" format writes sortable local time, for example 2020-05-01T13:45:00.
+            return $"{data.DateTime:s}\t{data.LogLvel}\t{data.Action}\t{data.LogMessage}";
         }
     }
 }

@@ -10,7 +10,6 @@ using System.Text.Json;
 using System.Windows;
 using System.Xml.Linq;
 using OfficeToolPlus.Functions.Logger;
-using OfficeToolPlus.Functions.MsgBox;
 
 namespace OfficeToolPlus.Functions.Server;
 
@@ -18,7 +17,7 @@ namespace OfficeToolPlus.Functions.Server;
 /// Resolves the update source from the server lists, then checks for and applies updates by
 /// per-file hashes or by a GitHub or web release.
 /// </summary>
-public class AppUpdate
+public class AppUpdate : IDisposable
 {
     private enum ServerType
     {
@@ -49,7 +48,7 @@ public class AppUpdate
 
     private readonly List<FileList> filesList = new(40);
 
-    private bool IsForced;
+    public bool IsForced { get; private set; }
 
     private string NewVersion = string.Empty;
 
@@ -59,7 +58,20 @@ public class AppUpdate
 
     private string UpdateLogUrl = string.Empty;
 
-    private string UpdateLog = string.Empty;
+    /// <summary>
+    /// What the user is asked before ApplyUpdate, once DownloadUpdate has run.
+    /// </summary>
+    public string UpdateLog { get; private set; } = string.Empty;
+
+    /// <summary>
+    /// True when DownloadUpdate left something for the user to confirm.
+    /// </summary>
+    public bool ShowLog { get; private set; }
+
+    /// <summary>
+    /// The downloaded main module, waiting in the temp folder for ApplyUpdate.
+    /// </summary>
+    private string? pendingMainModule;
 
     private ServerType UpdateServerType;
 
@@ -320,9 +332,10 @@ public class AppUpdate
     }
 
     /// <summary>
-    /// Must follow CheckUpdate, which fills filesList and the links.
+    /// Must follow CheckUpdate, which fills filesList and the links. Files other than the main
+    /// module are put in place at once; the question for the user goes into UpdateLog.
     /// </summary>
-    public void ApplyUpdate()
+    public void DownloadUpdate()
     {
         switch (UpdateServerType)
         {
@@ -360,32 +373,11 @@ public class AppUpdate
                             continue;
                         }
 
-                        // A forced update starts the new main module with the current executable
-                        // and folder as arguments, without asking.
-                        if (IsForced)
-                        {
-                            Process.Start(AppData.TempInfo.FullName + "\\" + fileList.FileName,
-                                "/UpdateFile \"" + Environment.ProcessPath + "\" /UpdatePath \"" +
-                                Directory.GetCurrentDirectory() + "\"");
-                            continue;
-                        }
-
-                        // The log is fetched before the UI thread is entered, keeping the network
-                        // call off the UI thread.
-                        var updateLog = GetUpdateLog();
-                        Application.Current.Dispatcher.Invoke(() =>
-                        {
-                            if (new DialogService().Show(
-                                    new MarkdownReader(updateLog + "\n\n" + AppData.GetResource("QuesUpdateNow"))
-                                        .GetParagraph(),
-                                    AppData.GetResource("QuesUpdateTitle"), QMIcon.None, QMButton.YesNo,
-                                    QMNormalButton.Yes) == QMResult.Yes)
-                                Process.Start(AppData.TempInfo.FullName + "\\" + fileList.FileName,
-                                    "/UpdateFile \"" + Environment.ProcessPath + "\" /UpdatePath \"" +
-                                    Directory.GetCurrentDirectory() + "\"");
-                            else
-                                File.Delete(AppData.TempInfo.FullName + "\\" + fileList.FileName);
-                        });
+                        // The main module replaces the running program, so it waits for the
+                        // user's answer in ApplyUpdate.
+                        pendingMainModule = AppData.TempInfo.FullName + "\\" + fileList.FileName;
+                        ShowLog = true;
+                        UpdateLog = GetUpdateLog() + "\n\n" + AppData.GetResource("QuesUpdateNow");
                     }
                     else
                     {
@@ -398,29 +390,47 @@ public class AppUpdate
                 break;
             }
             case ServerType.GitHub:
-                Application.Current.Dispatcher.Invoke(delegate
-                {
-                    if (new DialogService().Show(
-                            new MarkdownReader(UpdateLog + "\n\n" + AppData.GetResource("QuesUpdateAvailable"))
-                                .GetParagraph(), AppData.GetResource("QuesUpdateTitle"), QMIcon.None, QMButton.YesNo,
-                            QMNormalButton.Yes) == QMResult.Yes)
-                        Process.Start(new ProcessStartInfo(SourceLink) { UseShellExecute = true });
-                });
+                ShowLog = true;
+                UpdateLog += "\n\n" + AppData.GetResource("QuesUpdateAvailable");
                 break;
             case ServerType.Web:
-            {
-                var updateLog = GetUpdateLog();
-                Application.Current.Dispatcher.Invoke(delegate
-                {
-                    if (new DialogService().Show(
-                            new MarkdownReader(updateLog + "\n\n" + AppData.GetResource("QuesUpdateAvailable"))
-                                .GetParagraph(), AppData.GetResource("QuesUpdateTitle"), QMIcon.None, QMButton.YesNo,
-                            QMNormalButton.Yes) == QMResult.Yes)
-                        Process.Start(new ProcessStartInfo(SourceLink) { UseShellExecute = true });
-                });
+                ShowLog = true;
+                UpdateLog = GetUpdateLog() + "\n\n" + AppData.GetResource("QuesUpdateAvailable");
                 break;
-            }
         }
+    }
+
+    /// <summary>
+    /// With the user's yes (or a forced update), starts the downloaded main module with the
+    /// current executable and folder as arguments, then ends this program so that the new one
+    /// can replace it; for a GitHub or web release, opens its page.
+    /// </summary>
+    public void ApplyUpdate(bool isUpdate)
+    {
+        if (!isUpdate) return;
+        switch (UpdateServerType)
+        {
+            case ServerType.Server:
+                if (pendingMainModule == null) break;
+                Process.Start(pendingMainModule, "/UpdateFile \"" + Environment.ProcessPath + "\" /UpdatePath \"" +
+                                                 Directory.GetCurrentDirectory() + "\"");
+                pendingMainModule = null;
+                Application.Current.Dispatcher.Invoke(() => Application.Current.Shutdown());
+                break;
+            case ServerType.GitHub:
+            case ServerType.Web:
+                Process.Start(new ProcessStartInfo(SourceLink) { UseShellExecute = true });
+                break;
+        }
+    }
+
+    /// <summary>
+    /// A downloaded main module that was not started is discarded.
+    /// </summary>
+    public void Dispose()
+    {
+        if (pendingMainModule != null) File.Delete(pendingMainModule);
+        pendingMainModule = null;
     }
 
     /// <summary>

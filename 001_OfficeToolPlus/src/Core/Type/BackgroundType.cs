@@ -1,0 +1,15 @@
+namespace OfficeToolPlus.Core.Type
+{
+    public enum BackgroundType
+    {
+        None,
+
+        Image,
+
+        Bing,
+
+        Acrylic,
+
+        AcrylicWithImage
+    }
+}

@@ -1,0 +1,11 @@
+namespace OfficeToolPlus.Functions
+{
+    public enum HashType
+    {
+        SHA256,
+
+        SHA384,
+
+        SHA512
+    }
+}

@@ -1,0 +1,11 @@
+namespace OfficeToolPlus.Functions.PowerManagement
+{
+    public interface IPowerService
+    {
+        void LogOff();
+
+        void Reboot();
+
+        void Shutdown();
+    }
+}

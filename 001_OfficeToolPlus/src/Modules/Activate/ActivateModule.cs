@@ -1,0 +1,19 @@
+using Prism.Ioc;
+using Prism.Modularity;
+
+namespace OfficeToolPlus.Modules.Activate
+{
+    /// <summary>
+    /// Nothing in this build belongs to this module, so it registers nothing.
+    /// </summary>
+    public class ActivateModule : IModule
+    {
+        public void OnInitialized(IContainerProvider containerProvider)
+        {
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+        }
+    }
+}

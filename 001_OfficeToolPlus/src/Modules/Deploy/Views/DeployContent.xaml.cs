@@ -1,0 +1,10 @@
+namespace OfficeToolPlus.Modules.Deploy.Views
+{
+    public partial class DeployContent
+    {
+        public DeployContent()
+        {
+            InitializeComponent();
+        }
+    }
+}

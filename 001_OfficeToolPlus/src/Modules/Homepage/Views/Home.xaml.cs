@@ -1,0 +1,10 @@
+namespace OfficeToolPlus.Modules.Homepage.Views
+{
+    public partial class Home
+    {
+        public Home()
+        {
+            InitializeComponent();
+        }
+    }
+}
