@@ -71,15 +71,17 @@ namespace OfficeToolPlus.Office
                 }
             };
             // All collected output is reported in one piece after the process exits, and Finished
-            // follows it.
+            // follows it. Exited can come before the last output lines; the parameterless
+            // WaitForExit waits for them.
             process.Exited += (_, _) =>
             {
+                process.WaitForExit();
                 OnProgress(outputData);
                 process.Close();
                 Finished();
             };
-            // If Start throws, only the message is reported. Exited never fires, so
-            // ProgressFinished is not raised on this path.
+            // If Start throws, Exited never fires, so the message is reported and Finished raised
+            // here.
             try
             {
                 process.Start();
@@ -88,6 +90,7 @@ namespace OfficeToolPlus.Office
             catch (Exception e)
             {
                 OnProgress(e.Message);
+                Finished();
             }
         }
 
