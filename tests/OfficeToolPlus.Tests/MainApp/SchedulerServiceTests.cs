@@ -1,0 +1,21 @@
+using OfficeToolPlus.Functions.TaskScheduler;
+
+namespace OfficeToolPlus.Tests.MainApp;
+
+public class SchedulerServiceTests
+{
+    [Fact]
+    public void TasksRepeatUntilAllAreDestroyed()
+    {
+        var runs = 0;
+        SchedulerService.Instance.ScheduleTask(20, () => Interlocked.Increment(ref runs));
+        Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref runs) >= 2, 5000));
+
+        SchedulerService.Instance.DestroyAllTask();
+        Thread.Sleep(100);
+        var stopped = Volatile.Read(ref runs);
+        Thread.Sleep(200);
+
+        Assert.Equal(stopped, Volatile.Read(ref runs));
+    }
+}
