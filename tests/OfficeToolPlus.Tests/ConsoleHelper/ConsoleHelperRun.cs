@@ -34,6 +34,12 @@ internal static class ConsoleHelperRun
     }
 
     /// <summary>
+    /// The lines in which the script below reported its tokens; the helper's relay may put blank
+    /// lines between them.
+    /// </summary>
+    internal static string[] TokenLines(string output) => output.Split('\n').Where(line => line.StartsWith("arg")).ToArray();
+
+    /// <summary>
     /// Places a script under the main app's name that prints each token it receives, then one
     /// line in the logger's four-field format.
     /// </summary>

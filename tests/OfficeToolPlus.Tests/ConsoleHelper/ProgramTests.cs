@@ -55,7 +55,8 @@ public class ProgramTests
 
         var (_, output) = ConsoleHelperRun.Run(folder, null, "deploy", "/add", "ProPlus2021Volume_en-us|VisioPro2021Volume_en-us", "/srcpath", @"D:\Office Files");
 
-        Assert.Contains("arg:deploy\narg:/add\narg:ProPlus2021Volume_en-us|VisioPro2021Volume_en-us\narg:/srcpath\narg:D:\\Office Files\nargc:5", output);
+        Assert.Equal(["arg:deploy", "arg:/add", "arg:ProPlus2021Volume_en-us|VisioPro2021Volume_en-us", "arg:/srcpath", @"arg:D:\Office Files", "argc:5"],
+            ConsoleHelperRun.TokenLines(output));
         Assert.Contains("2026-01-01T00:00:00\tWarning\tTest\trelayed", output);
     }
 
@@ -67,8 +68,7 @@ public class ProgramTests
 
         var (_, output) = ConsoleHelperRun.Run(folder, null, "/start", "/log", "/lang", "en-us");
 
-        Assert.Contains("argc:0", output);
-        Assert.DoesNotContain("arg:", output);
+        Assert.Equal(["argc:0"], ConsoleHelperRun.TokenLines(output));
     }
 
     [Fact]
@@ -79,6 +79,6 @@ public class ProgramTests
 
         var (_, output) = ConsoleHelperRun.Run(folder, null, "/log", "/Lang", "en us");
 
-        Assert.Contains("arg:/lang\narg:en us\nargc:2", output);
+        Assert.Equal(["arg:/lang", "arg:en us", "argc:2"], ConsoleHelperRun.TokenLines(output));
     }
 }
