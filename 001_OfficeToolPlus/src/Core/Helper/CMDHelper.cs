@@ -167,7 +167,7 @@ namespace OfficeToolPlus.Core.Helper
             using var finished = new AutoResetEvent(false);
             activation.ProgressChanged += (_, e) => logger.LogMessage(LogLevel.Info, "ospp", e.ProgressInfo);
             activation.ProgressFinished += (_, _) => finished.Set();
-            foreach (var name in commands.GetKeys().ToList())
+            foreach (var name in commands.GetKeys())
             {
                 var value = commands.GetValue(name);
                 var steps = name switch
