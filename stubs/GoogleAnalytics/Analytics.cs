@@ -12,7 +12,7 @@ public class AnalyticsManager
 
     public bool AutoTrackNetworkConnectivity { get; set; }
 
-    public SimpleTracker CreateTracker(string propertyId) => DefaultTracker = new SimpleTracker(propertyId);
+    public SimpleTracker CreateTracker(string propertyId) => DefaultTracker = new SimpleTracker();
 
     public void CloseTracker(SimpleTracker tracker)
     {
@@ -22,10 +22,6 @@ public class AnalyticsManager
 
 public class SimpleTracker
 {
-    public SimpleTracker(string propertyId) => PropertyId = propertyId;
-
-    public string PropertyId { get; }
-
     public string? ClientId { get; set; }
 
     /// <summary>Sends nothing: no analytics service is reached from here.</summary>

@@ -8,10 +8,8 @@ namespace Prism.Services.Dialogs;
 public enum ButtonResult
 {
     None,
-    OK,
     Cancel,
-    Yes,
-    No
+    Yes
 }
 
 public interface IDialogResult
