@@ -12,7 +12,8 @@ public class SchedulerServiceTests
         Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref runs) >= 2, 5000));
 
         SchedulerService.Instance.DestroyAllTask();
-        Thread.Sleep(100);
+        // A run already handed to the thread pool may still finish.
+        Thread.Sleep(250);
         var stopped = Volatile.Read(ref runs);
         Thread.Sleep(200);
 
