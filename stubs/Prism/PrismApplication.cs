@@ -1,6 +1,5 @@
 // Stand-in for Prism.DryIoc (PrismApplication) and its container: a small reflection container in
 // place of DryIoc, and the bootstrap in the order the app relies on.
-using System.Reflection;
 using System.Windows;
 using Prism.Events;
 using Prism.Ioc;
