@@ -4,14 +4,23 @@ namespace OfficeToolPlus.Tests.ConsoleHelper;
 
 public class DirectoryHelperTests
 {
-    [Fact]
-    public void FilesOnTheOverwriteListReplaceExistingOnes()
+    /// <summary>
+    /// A source folder holding the file with "new" in it, and a destination holding it with "old".
+    /// </summary>
+    private static (string Source, string Destination) FoldersWith(string fileName)
     {
         var folder = ConsoleHelperRun.NewFolder();
         var source = Directory.CreateDirectory(Path.Combine(folder, "src")).FullName;
         var destination = Directory.CreateDirectory(Path.Combine(folder, "dest")).FullName;
-        File.WriteAllText(Path.Combine(source, "SETUP.EXE"), "new");
-        File.WriteAllText(Path.Combine(destination, "SETUP.EXE"), "old");
+        File.WriteAllText(Path.Combine(source, fileName), "new");
+        File.WriteAllText(Path.Combine(destination, fileName), "old");
+        return (source, destination);
+    }
+
+    [Fact]
+    public void FilesOnTheOverwriteListReplaceExistingOnes()
+    {
+        var (source, destination) = FoldersWith("SETUP.EXE");
 
         DirectoryHelper.CopyDirectory(source, destination, true);
 
@@ -21,11 +30,7 @@ public class DirectoryHelperTests
     [Fact]
     public void AnyOtherExistingFileStopsTheCopy()
     {
-        var folder = ConsoleHelperRun.NewFolder();
-        var source = Directory.CreateDirectory(Path.Combine(folder, "src")).FullName;
-        var destination = Directory.CreateDirectory(Path.Combine(folder, "dest")).FullName;
-        File.WriteAllText(Path.Combine(source, "notes.txt"), "new");
-        File.WriteAllText(Path.Combine(destination, "notes.txt"), "old");
+        var (source, destination) = FoldersWith("notes.txt");
 
         Assert.Throws<IOException>(() => DirectoryHelper.CopyDirectory(source, destination, true));
         Assert.Equal("old", File.ReadAllText(Path.Combine(destination, "notes.txt")));
