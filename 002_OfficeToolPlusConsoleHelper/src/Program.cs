@@ -69,7 +69,7 @@ internal class Program
                 return;
             }
             // Reassembles the remaining switches as "/key value", quoting values that hold a space
-            // or a pipe; ToString empties the parser as it goes.
+            // or a pipe.
             LaunchProgram(commands.ToString(), useOutput);
 
         }
@@ -290,37 +290,47 @@ internal class Program
         }
     }
 
+    // The two relay handlers run on separate threads; each sets the colour, writes and resets
+    // under this lock, so one line's colour never reaches the other's.
+    private static readonly object _consoleLock = new();
+
     private static void Process_OutputDataReceived(object? sender, DataReceivedEventArgs e)
     {
-        // Only tab-separated lines with exactly four fields are coloured, using the second field
-        // as the level; "a\tWarning\tb\tc" prints yellow. Other lines print uncoloured, including
-        // the null that marks end of stream.
-        if (!string.IsNullOrEmpty(e.Data) && e.Data.Split('\t').Length == 4)
+        lock (_consoleLock)
         {
-            switch (e.Data.Split('\t')[1])
+            // Only tab-separated lines with exactly four fields are coloured, using the second field
+            // as the level; "a\tWarning\tb\tc" prints yellow. Other lines print uncoloured, including
+            // the null that marks end of stream.
+            if (!string.IsNullOrEmpty(e.Data) && e.Data.Split('\t').Length == 4)
             {
-                case "Error":
-                    Console.ForegroundColor = ConsoleColor.Red;
-                    break;
-                case "Fatal":
-                    Console.ForegroundColor = ConsoleColor.Red;
-                    break;
-                case "Warning":
-                    Console.ForegroundColor = ConsoleColor.Yellow;
-                    break;
+                switch (e.Data.Split('\t')[1])
+                {
+                    case "Error":
+                        Console.ForegroundColor = ConsoleColor.Red;
+                        break;
+                    case "Fatal":
+                        Console.ForegroundColor = ConsoleColor.Red;
+                        break;
+                    case "Warning":
+                        Console.ForegroundColor = ConsoleColor.Yellow;
+                        break;
+                }
             }
-        }
 
-        Console.WriteLine(e.Data);
-        Console.ResetColor();
+            Console.WriteLine(e.Data);
+            Console.ResetColor();
+        }
     }
 
     private static void Process_ErrorDataReceived(object? sender, DataReceivedEventArgs e)
     {
         // Every stderr line prints red without parsing.
-        Console.ForegroundColor = ConsoleColor.Red;
-        Console.WriteLine(e.Data);
-        Console.ResetColor();
+        lock (_consoleLock)
+        {
+            Console.ForegroundColor = ConsoleColor.Red;
+            Console.WriteLine(e.Data);
+            Console.ResetColor();
+        }
     }
 
 }

@@ -105,11 +105,10 @@ internal class CommandParser : IDisposable
     public override string ToString()
     {
         string output = string.Empty;
-        // Removing inside the loop relies on GetValue deleting the current key while Keys is
-        // enumerated.
+        // Reads each value in place, so the parser keeps its keys.
         foreach (string key in this._commands.Keys)
         {
-            string? value = GetValue(key);
+            string? value = this._commands[key];
             if (value != null)
             {
                 if (value.Contains(' ') || value.Contains('|'))

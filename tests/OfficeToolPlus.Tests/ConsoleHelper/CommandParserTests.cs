@@ -35,12 +35,12 @@ public class CommandParserTests
     }
 
     [Fact]
-    public void ToStringQuotesValuesWithSpacesOrPipesAndEmptiesTheParser()
+    public void ToStringQuotesValuesWithSpacesOrPipesAndKeepsTheSwitches()
     {
         var parser = new CommandParser(["/a", "x y", "/b", "p|q", "/c", "plain", "/d"]);
 
         Assert.Equal("/a \"x y\" /b \"p|q\" /c plain /d", parser.ToString());
-        Assert.Equal(0, parser.Count());
-        Assert.Equal(string.Empty, parser.ToString());
+        Assert.Equal("/a \"x y\" /b \"p|q\" /c plain /d", parser.ToString());
+        Assert.Equal("plain", parser.GetValue("c"));
     }
 }
