@@ -42,7 +42,8 @@ namespace OfficeToolPlus.Office
             var logFile = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Temp").GetFiles(Environment.MachineName + "*.log");
             // Reads the last file in the array that GetFiles returns. If no MachineName*.log file
             // exists, indexing with ^1 throws.
-            return logFile[^1].OpenText().ReadToEnd();
+            using var reader = logFile[^1].OpenText();
+            return reader.ReadToEnd();
         }
 
         public void CollectODTLog(string savePath)
@@ -60,7 +61,8 @@ namespace OfficeToolPlus.Office
             // Works like GetODTLog, but searches the Temp folder under the Windows directory
             // instead.
             var logFile = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + @"\Temp").GetFiles(Environment.MachineName + "*.log");
-            return logFile[^1].OpenText().ReadToEnd();
+            using var reader = logFile[^1].OpenText();
+            return reader.ReadToEnd();
         }
 
         public void CollectC2RLog(string savePath)

@@ -80,8 +80,8 @@ namespace OfficeToolPlus.Office
                 process.Close();
                 Finished();
             };
-            // If Start throws, Exited never fires, so the message is reported and Finished raised
-            // here.
+            // If Start throws, Exited never fires, so the message is reported, the process closed
+            // and Finished raised here.
             try
             {
                 process.Start();
@@ -90,6 +90,7 @@ namespace OfficeToolPlus.Office
             catch (Exception e)
             {
                 OnProgress(e.Message);
+                process.Close();
                 Finished();
             }
         }

@@ -60,8 +60,9 @@ namespace OfficeToolPlus.Office
                             // ActiveConfiguration names the subkey that holds the installed
                             // products. When it is missing, the name "null" is used, which
                             // normally opens nothing and falls through to the fallback below.
+                            using RegistryKey productReleaseIDsKey = productReleaseRegistryKey;
                             productReleaseRegistryKey = lmbase.OpenSubKey(
-                                $@"{baseURL}\ProductReleaseIDs\{productReleaseRegistryKey.GetValue("ActiveConfiguration", "null")}");
+                                $@"{baseURL}\ProductReleaseIDs\{productReleaseIDsKey.GetValue("ActiveConfiguration", "null")}");
                         }
                         if (productReleaseRegistryKey is not null)
                         {
@@ -80,8 +81,8 @@ namespace OfficeToolPlus.Office
                                         // version. Every other subkey name is treated as an
                                         // installed language.
                                         if (cultureKeyname.Contains("x-none", StringComparison.OrdinalIgnoreCase))
-                                            tempVer = productIDKey.OpenSubKey(cultureKeyname).GetValue(@"Version", string.Empty)
-                                                .ToString();
+                                            using (RegistryKey cultureKey = productIDKey.OpenSubKey(cultureKeyname))
+                                                tempVer = cultureKey.GetValue(@"Version", string.Empty).ToString();
                                         else
                                             Languages.Add(cultureKeyname);
                                     }
@@ -153,14 +154,13 @@ namespace OfficeToolPlus.Office
                         {
                             // When a channel was already set, pinned update targets are cleared so
                             // the new channel is not overridden by an old URL or version. A
-                            // missing Updates key makes the delete throw, and the method returns
-                            // false.
+                            // missing Updates key holds no version to clear.
                             if (crRegistryKey.GetValue("UpdateChannel") != null)
                             {
                                 crRegistryKey.DeleteValue("UpdateUrl", false);
                                 crRegistryKey.DeleteValue("UpdateToVersion", false);
                                 using RegistryKey updatesRegistryKey = lmbase.OpenSubKey(baseURL + @"\Updates", true);
-                                updatesRegistryKey.DeleteValue("UpdateToVersion", false);
+                                updatesRegistryKey?.DeleteValue("UpdateToVersion", false);
                             }
                             crRegistryKey.SetValue("UpdateChannel", channelData);
                             crRegistryKey.SetValue("UpdateChannelChanged", true);

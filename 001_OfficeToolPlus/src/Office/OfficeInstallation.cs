@@ -235,7 +235,7 @@ namespace OfficeToolPlus.Office
             }
             try
             {
-                var Program = new Process
+                using var Program = new Process
                 {
                     StartInfo = { FileName = "expand", UseShellExecute = true, WindowStyle = ProcessWindowStyle.Hidden, Arguments = $"\"{filePath}\" -F:{InfoFileName} \"{AppData.TempInfo.FullName}\"" }
                 };

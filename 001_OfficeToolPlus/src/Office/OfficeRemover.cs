@@ -95,8 +95,9 @@ namespace OfficeToolPlus.Office
             finally { service.Close(); }
 
             OnProgress("Delete services and tasks.");
-            // One Process object is reused for every sc and schtasks call. Each call waits for
-            // exit before StartInfo is changed for the next command.
+            // One Process object is reused for every sc and schtasks call. Each call reports its
+            // output and waits for exit, and its read is cancelled so that the next command can
+            // start one.
             using (Process process = new Process { StartInfo = new ProcessStartInfo { UseShellExecute = false, RedirectStandardOutput = true, CreateNoWindow = true } })
             {
                 process.OutputDataReceived += new DataReceivedEventHandler(Process_OutputDataReceived);
@@ -111,7 +112,9 @@ namespace OfficeToolPlus.Office
                     process.StartInfo.FileName = "sc";
                     process.StartInfo.Arguments = service2;
                     process.Start();
+                    process.BeginOutputReadLine();
                     process.WaitForExit();
+                    process.CancelOutputRead();
                 }
 
                 System.Collections.Generic.List<string> tasks = new System.Collections.Generic.List<string>(15)
@@ -133,7 +136,9 @@ namespace OfficeToolPlus.Office
                     // contain spaces.
                     process.StartInfo.Arguments = "/delete /F /TN " + task;
                     process.Start();
+                    process.BeginOutputReadLine();
                     process.WaitForExit();
+                    process.CancelOutputRead();
                 }
                 process.Close();
             }
@@ -314,10 +319,10 @@ namespace OfficeToolPlus.Office
             DirectoryInfo commonPrograms = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms));
             DirectoryInfo programFiles = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
             DirectoryInfo commonFiles = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles));
-            // These variables exist only on 64-bit Windows. On 32-bit they are null, and
-            // DirectoryInfo throws on a null path before the null checks below run.
-            DirectoryInfo programFilesX64 = new DirectoryInfo(Environment.GetEnvironmentVariable("ProgramW6432"));
-            DirectoryInfo commonFilesX64 = new DirectoryInfo(Environment.GetEnvironmentVariable("CommonProgramW6432"));
+            // These variables exist only on 64-bit Windows. On 32-bit the native folders are the
+            // plain ones, which stand in for them (the x64 folders are read on 64-bit only).
+            DirectoryInfo programFilesX64 = new DirectoryInfo(Environment.GetEnvironmentVariable("ProgramW6432") ?? programFiles.FullName);
+            DirectoryInfo commonFilesX64 = new DirectoryInfo(Environment.GetEnvironmentVariable("CommonProgramW6432") ?? commonFiles.FullName);
 
             // DirectoryInfo constructed from a value is never null, so these checks cannot fire.
             // An empty folder path instead throws ArgumentException in the constructor above.
@@ -529,7 +534,7 @@ namespace OfficeToolPlus.Office
 
         /// <summary>
         /// Deletes each subkey of regPath whose keyName value contains regValue, ignoring case. The
-        /// keys opened for each subkey here are not closed explicitly.
+        /// key opened for each subkey is closed at the end of its turn.
         /// </summary>
         private static void DeleteRegistryKey(RegistryHive registryHive, string regPath, string keyName, string regValue)
         {
@@ -541,7 +546,8 @@ namespace OfficeToolPlus.Office
                 {
                     // A subkey that cannot be opened returns null, and GetValue then throws. That
                     // exception ends the loop and is not caught in this method.
-                    object value = regKey.OpenSubKey(subKey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl).GetValue(keyName);
+                    using RegistryKey subRegKey = regKey.OpenSubKey(subKey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                    object value = subRegKey.GetValue(keyName);
                     if (value != null && (value.ToString()?.Contains(regValue, StringComparison.OrdinalIgnoreCase)) == true)
                         regKey.DeleteSubKeyTree(subKey);
                 }

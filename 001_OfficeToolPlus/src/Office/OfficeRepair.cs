@@ -89,7 +89,7 @@ namespace OfficeToolPlus.Office
             Process.Start();
             Process.WaitForExit();
 
-            Process.StartInfo.Arguments = "/s cscript.dll";
+            Process.StartInfo.Arguments = "/s jscript.dll";
             Process.Start();
             Process.WaitForExit();
 
@@ -130,7 +130,8 @@ namespace OfficeToolPlus.Office
                 // An empty RegName writes the key's default value. String kinds are stored
                 // literally, while ExpandString keeps %SystemRoot% to be expanded when the value
                 // is read.
-                BaseKey.CreateSubKey(RegItem.RegPath, RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue(RegItem.RegName, RegItem.RegValue, RegItem.RegistryValueKind);
+                using var RegKey = BaseKey.CreateSubKey(RegItem.RegPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                RegKey.SetValue(RegItem.RegName, RegItem.RegValue, RegItem.RegistryValueKind);
             }
             BaseKey.Close();
         }
@@ -154,6 +155,7 @@ namespace OfficeToolPlus.Office
                 Registry64.SetValue("ProgramFilesDir (x86)", SystemRootDrive + @"Program Files (x86)");
                 Registry64.SetValue("ProgramFilesPath", @"%ProgramFiles%");
                 Registry64.SetValue("ProgramW6432Dir", SystemRootDrive + @"Program Files");
+                Registry64.Close();
                 BaseKey.Close();
             }
             // The 32-bit view is written on both kinds of system. On 32-bit Windows, Program stays

@@ -122,8 +122,8 @@ namespace OfficeToolPlus.Office
                         }
                         foreach (JsonElement os in updateInfo.GetProperty("OsVersions").EnumerateArray())
                         {
-                            // isDefault is reset for each OS range, so only the last range in
-                            // OsVersions decides; a range missing either bound leaves it false.
+                            // isDefault is reset for each OS range until one holds the system
+                            // version; a range missing either bound leaves it false.
                             isDefault = false;
                             Version? minVer = null;
                             Version? maxVer = null;
@@ -145,6 +145,7 @@ namespace OfficeToolPlus.Office
                                 if (minVer <= systemVersion && systemVersion <= maxVer)
                                 {
                                     isDefault = true;
+                                    break;
                                 }
                                 else
                                 {
@@ -174,9 +175,8 @@ namespace OfficeToolPlus.Office
             {
                 return string.Empty;
             }
-            // The build with the highest throttle level wins; a level of 0 or below never beats
-            // the start value, so a dictionary holding only level 0 returns an empty string.
-            int maxThrottleLevel = 0;
+            // The build with the highest throttle level wins, whatever that level is.
+            int maxThrottleLevel = int.MinValue;
             string result = string.Empty;
             foreach (int throttleLevel in dictionary.Keys)
             {

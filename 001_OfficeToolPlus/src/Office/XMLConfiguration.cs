@@ -115,10 +115,6 @@ namespace OfficeToolPlus.Office
 
             var xws = new XmlWriterSettings() { Encoding = new UTF8Encoding(true), Indent = true, OmitXmlDeclaration = true };
 
-            // The writer opens, and so creates or overwrites, the file before the element tree is
-            // built. An exception during the build leaves the file open and empty.
-            var earlyexample = XmlWriter.Create(FilePath + "\\" + FileName, xws);
-
             #region 预处理 XElement
 
             var xele = new XElement("Configuration");
@@ -325,6 +321,10 @@ namespace OfficeToolPlus.Office
             {
                 xele.Add(extend);
             }
+
+            // The writer opens, and so creates or overwrites, the file only once the element tree is
+            // built, so an exception during the build leaves the file as it was.
+            using var earlyexample = XmlWriter.Create(FilePath + "\\" + FileName, xws);
 
             // Saves through the writer so the BOM and indentation settings apply. The XML
             // declaration is omitted.
@@ -798,9 +798,10 @@ namespace OfficeToolPlus.Office
                 // such as "D:\", the length-3 check turns it into "D:" for the argument only. A
                 // CD-ROM drive gives DVD, and any other drive gives Local.
                 DriveInfo driveInfo = new DriveInfo(SourcePath);
+                baseurl = SourcePath;
                 if (SourcePath.Length == 3 && SourcePath.Contains(":\\"))
                 {
-                    SourcePath = SourcePath.Remove(SourcePath.Length - 1);
+                    baseurl = SourcePath.Remove(SourcePath.Length - 1);
                 }
                 if (driveInfo.DriveType == DriveType.CDRom)
                 {
@@ -810,7 +811,7 @@ namespace OfficeToolPlus.Office
                 {
                     mediatype = "Local";
                 }
-                baseurl = "\"" + SourcePath + "\"";
+                baseurl = "\"" + baseurl + "\"";
             }
             installArgument.Add("mediatype.16", mediatype);
             // mediatype and sourcetype always carry the same value.
