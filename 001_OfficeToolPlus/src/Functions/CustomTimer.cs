@@ -13,7 +13,9 @@ namespace OfficeToolPlus.Functions
 
         public string GetTimePassString()
         {
-            return DateTime.Now.Subtract(dateTime).ToString(@"mm\:ss");
+            // Minutes go on counting past the hour, so a long run is not shown wrapped.
+            var timePass = DateTime.Now.Subtract(dateTime);
+            return $"{(int)timePass.TotalMinutes:00}:{timePass.Seconds:00}";
         }
 
         public TimeSpan GetTimeElcaped()

@@ -13,13 +13,19 @@ namespace OfficeToolPlus.Functions
             {
                 ServerRequest.DownloadFileAsync(new(downloadLink), fs, null, default(CancellationToken)).Wait();
             }
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo(AppData.TempInfo.FullName + "\\" + appName + ".exe", argument)
             };
-            process.Start();
-            process.WaitForExit();
-            File.Delete(AppData.TempInfo.FullName + "\\" + appName + ".exe");
+            try
+            {
+                process.Start();
+                process.WaitForExit();
+            }
+            finally
+            {
+                File.Delete(AppData.TempInfo.FullName + "\\" + appName + ".exe");
+            }
             return process.ExitCode;
         }
     }

@@ -516,10 +516,13 @@ namespace OfficeToolPlus.ViewModels
                                 };
 
 
-                            // Under acrylic the image layer is hidden, and the break skips the
-                            // image loading below.
-                            BackgroundVisibility = Visibility.Collapsed;
-                            break;
+                            // Under plain acrylic the image layer is hidden, and the break skips
+                            // the image loading below; AcrylicWithImage goes on to show its image.
+                            if (ApplicationSettings.Background == BackgroundType.Acrylic)
+                            {
+                                BackgroundVisibility = Visibility.Collapsed;
+                                break;
+                            }
                         }
                     }
 

@@ -90,7 +90,8 @@ public class AppConfig
             }
 
             // CreateSubKey reuses the pictureKey variable, so the finally block closes this key.
-            // The AccountPicture key opened earlier is never closed.
+            // The AccountPicture key opened earlier is closed first.
+            pictureKey?.Close();
             pictureKey = hklmKey.CreateSubKey("Software\\OfficeToolPlus");
             if (pictureKey != null)
             {
@@ -225,7 +226,7 @@ public class AppConfig
             throw new Exception(AppData.GetResource("ServerUnavailable"));
         }
             
-        var wc = new WebClient { Encoding = System.Text.Encoding.UTF8 };
+        using var wc = new WebClient { Encoding = System.Text.Encoding.UTF8 };
         var stringReader = new StringReader(wc.DownloadString(serverList));
         var root = XElement.Load(stringReader);
         var notices = from temp in root.Elements("Notice")

@@ -198,7 +198,7 @@ public class AppUpdate : IDisposable
         {
             case ServerType.Server:
             {
-                var wc = new WebClient { Encoding = Encoding.UTF8 };
+                using var wc = new WebClient { Encoding = Encoding.UTF8 };
                 using (var stringReader = new StringReader(wc.DownloadString(UpdateLink)))
                 {
                     var root = XElement.Load(stringReader);
@@ -285,7 +285,7 @@ public class AppUpdate : IDisposable
                 {
                     AllowTrailingCommas = true
                 };
-                var wc = new WebClient { Encoding = Encoding.UTF8 };
+                using var wc = new WebClient { Encoding = Encoding.UTF8 };
                 wc.Headers.Add("User-Agent", "request");
                 // Reads only the top-level fields of the release object. A null tag_name would
                 // throw at the version comparison.
@@ -302,9 +302,11 @@ public class AppUpdate : IDisposable
                 }
 
                 wc.Dispose();
-                // Any tag differing from the assembly version as text counts as newer. A "v"
-                // prefix, for example, always triggers this path.
-                if (!draft && !prerelease && !tag_name.Equals(Application.ResourceAssembly.GetName().Version.ToString()))
+                // A tag read as a version, without a "v" prefix, counts only when newer than the
+                // assembly version; any other tag counts when it differs from it as text.
+                if (!draft && !prerelease && (Version.TryParse(tag_name.TrimStart('v', 'V'), out var tagVersion)
+                        ? tagVersion > Application.ResourceAssembly.GetName().Version
+                        : !tag_name.Equals(Application.ResourceAssembly.GetName().Version.ToString())))
                 {
                     SourceLink = html_url;
                     UpdateLog =
@@ -347,7 +349,7 @@ public class AppUpdate : IDisposable
                         Directory.CreateDirectory(fileList.FilePath);
                     // Files are downloaded into the temp folder and moved only after their hash
                     // matches.
-                    var fs = File.Create(AppData.TempInfo.FullName + "\\" + fileList.FileName);
+                    using var fs = File.Create(AppData.TempInfo.FullName + "\\" + fileList.FileName);
                     // Blocks until the download completes. SourceLink is joined directly to the
                     // relative path.
                     ServerRequest.DownloadFileAsync(new Uri(SourceLink + fileList.FilePath + fileList.FileName), fs, null,

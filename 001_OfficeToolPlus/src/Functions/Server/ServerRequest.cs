@@ -31,10 +31,14 @@ namespace OfficeToolPlus.Functions.Server
                 {
                     outString = client.DownloadString(link);
                     // The caller closes the event after its wait, so a late finish past the
-                    // timeout must not call Set on a closed handle.
-                    if (!resetEvent.SafeWaitHandle.IsClosed)
+                    // timeout must not call Set on a closed handle; the lock keeps the close
+                    // from coming between the check and the Set.
+                    lock (resetEvent)
                     {
-                        resetEvent.Set();
+                        if (!resetEvent.SafeWaitHandle.IsClosed)
+                        {
+                            resetEvent.Set();
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -54,9 +58,12 @@ namespace OfficeToolPlus.Functions.Server
                         }
                     }
 
-                    if (!resetEvent.SafeWaitHandle.IsClosed)
+                    lock (resetEvent)
                     {
-                        resetEvent.Set();
+                        if (!resetEvent.SafeWaitHandle.IsClosed)
+                        {
+                            resetEvent.Set();
+                        }
                     }
                 }
                 finally
@@ -69,7 +76,10 @@ namespace OfficeToolPlus.Functions.Server
 
             thread.Start();
             var x = resetEvent.WaitOne(millisecondsTimeout);
-            resetEvent.Close();
+            lock (resetEvent)
+            {
+                resetEvent.Close();
+            }
 
             // On timeout this reads whatever the thread has set so far, normally still empty.
             outputString = outString;
@@ -128,17 +138,20 @@ namespace OfficeToolPlus.Functions.Server
                 using (var httpClient = new HttpClient())
                 using (var responseMessage = await httpClient.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false))
                 {
+                    // An error status, such as not found, fails the download before its page is
+                    // written to the stream.
+                    responseMessage.EnsureSuccessStatusCode();
                     if (progressCallback != null)
                     {
                         var contentLength = responseMessage.Content.Headers.ContentLength;
                         // A missing Content-Length is reported as a total of -1 to every progress
                         // callback.
                         var total = contentLength ?? -1;
+                        long read = 0;
 
                         await using (var fromStream = await responseMessage.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false))
                         {
                             var buffer = new byte[1024 * 4];
-                            long read = 0;
 
                             int count;
                             while ((count = await fromStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken).ConfigureAwait(false)) > 0)
@@ -150,9 +163,8 @@ namespace OfficeToolPlus.Functions.Server
                             }
                         }
 
-                        // Without a known length the download counts as failed, but only after the
-                        // whole body was already written to the stream.
-                        if (total == -1)
+                        // With a known length, a body that ends short of it counts as failed.
+                        if (total != -1 && read != total)
                         {
                             throw new HttpRequestException("Can't download a require file.");
                         }
