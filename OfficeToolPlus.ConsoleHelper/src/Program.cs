@@ -255,7 +255,7 @@ internal class Program
                     {
                         FileName = "Office Tool Plus.exe",
                         // Although redirected output and interactive mode are mutually exclusive
-                        // it is acceptable to enable both here cuz input is never used.
+                        // it is acceptable to enable both here because input is never used.
                         RedirectStandardError = redirectOutput,
                         RedirectStandardOutput = redirectOutput,
                         UseShellExecute = false,

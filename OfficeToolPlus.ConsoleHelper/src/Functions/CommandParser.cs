@@ -6,8 +6,8 @@ namespace OfficeToolPlus.ConsoleHelper.Functions;
 /// </summary>
 internal class CommandParser : IDisposable
 {
-    // Splitter string.
-    private static readonly string[] _splitString = [" /", " --", " -"];
+    // Separators that start a switch.
+    private static readonly string[] _separators = [" /", " --", " -"];
 
     private readonly Dictionary<string, string?> _commands;
 
@@ -19,18 +19,18 @@ internal class CommandParser : IDisposable
         command = " " + command;
         // " --" is listed before " -" so a double-dash switch is split whole; a value containing "
         // /" or " -" is split as well.
-        string[] pieces = command.Split(_splitString, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-        foreach (string c in pieces)
+        string[] pieces = command.Split(_separators, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        foreach (string piece in pieces)
         {
-            string[] piece = c.Split([' ', ':'], 2);
-            if (piece.Length == 2)
+            string[] parts = piece.Split([' ', ':'], 2);
+            if (parts.Length == 2)
             {
                 // Add throws on a duplicate switch name, so repeating a switch fails the parse.
-                this._commands.Add(piece[0].ToLower(), piece[1].Trim('\"'));
+                this._commands.Add(parts[0].ToLower(), parts[1].Trim('\"'));
             }
             else
             {
-                this._commands.Add(piece[0].ToLower(), null);
+                this._commands.Add(parts[0].ToLower(), null);
             }
         }
     }
@@ -54,14 +54,14 @@ internal class CommandParser : IDisposable
                 }
                 else
                 {
-                    string[] piece = commands[i].Split([':'], 2);
-                    if (piece.Length == 2)
+                    string[] parts = commands[i].Split([':'], 2);
+                    if (parts.Length == 2)
                     {
-                        this._commands.Add(piece[0].ToLower(), piece[1].Trim('\"'));
+                        this._commands.Add(parts[0].ToLower(), parts[1].Trim('\"'));
                     }
                     else
                     {
-                        this._commands.Add(piece[0].ToLower(), null);
+                        this._commands.Add(parts[0].ToLower(), null);
                     }
                 }
             }

@@ -79,9 +79,9 @@ internal class DirectoryHelper
         if (maximum <= 0) return;
         var chartLength = 20;
         // Truncates toward zero: 7 of 20 files gives 7/20*20 = 7 filled cells and "35.00 %".
-        var progressString = (int)(current / maximum * chartLength);
+        var progressLength = (int)(current / maximum * chartLength);
         // The carriage return redraws the same line, and padding to the window width clears
         // leftovers from a longer earlier line.
-        Console.Write($"\rProgress: {new string('=', progressString)}{new string('-', chartLength - progressString)}  {(current / maximum).ToString("P")}".PadRight(Console.WindowWidth));
+        Console.Write($"\rProgress: {new string('=', progressLength)}{new string('-', chartLength - progressLength)}  {(current / maximum).ToString("P")}".PadRight(Console.WindowWidth));
     }
 }
