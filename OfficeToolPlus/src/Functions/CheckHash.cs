@@ -47,7 +47,7 @@ namespace OfficeToolPlus.Functions
             }
         }
 
-        public bool CheckVaule(string resValue)
+        public bool CheckValue(string resValue)
         {
             if (hashValue != resValue)
             {

@@ -11,9 +11,9 @@ namespace OfficeToolPlus.Functions
             if (reset) { dictionary.Clear(); }
         }
 
-        public void AddCommand(string commmand, string commandParameter)
+        public void AddCommand(string command, string commandParameter)
         {
-            dictionary.Add(commmand, commandParameter);
+            dictionary.Add(command, commandParameter);
         }
 
         public Dictionary<string, string>.KeyCollection GetKeys()

@@ -18,7 +18,7 @@ namespace OfficeToolPlus.Functions
             return $"{(int)timePass.TotalMinutes:00}:{timePass.Seconds:00}";
         }
 
-        public TimeSpan GetTimeElcaped()
+        public TimeSpan GetTimeElapsed()
         {
             return DateTime.Now.Subtract(dateTime);
         }

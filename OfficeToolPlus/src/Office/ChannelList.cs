@@ -8,13 +8,13 @@ namespace OfficeToolPlus.Office
     /// </summary>
     public static class ChannelList
     {
-        private static List<ChannelData> _channeslInfo;
+        private static List<ChannelData> _channelsInfo;
 
         /// <summary>
         /// Built on first access and then shared. The list is mutable, so changes by a caller are
         /// seen by every later lookup.
         /// </summary>
-        public static List<ChannelData> ChannelsInfo => _channeslInfo ??= new List<ChannelData>
+        public static List<ChannelData> ChannelsInfo => _channelsInfo ??= new List<ChannelData>
         {
             new()
             {

@@ -48,7 +48,7 @@ namespace OfficeToolPlus.Office
         /// Match* ID (MatchOS, MatchInstalled, MatchPreviousMSI) stands for the language Windows
         /// was installed in, or for the fallback when Office has not that one.
         /// </summary>
-        public static LanguageData? GetInfByID(string id, string fallback)
+        public static LanguageData? GetInfoByID(string id, string fallback)
         {
             if (id.StartsWith("Match", StringComparison.OrdinalIgnoreCase))
                 return Find(CultureInfo.InstalledUICulture.Name) ?? Find(fallback);

@@ -147,18 +147,18 @@ namespace OfficeToolPlus.Office
                             // knows that ID.
                             var regex = new Regex(@$"(?<=({VersionStreamPrefix}))[.\s\S]*?(?=(.dat))", RegexOptions.Multiline | RegexOptions.Singleline);
                             var LanguageID = regex.Match(StreamFileInfo.Name).Value;
-                            var LanguageInf = LanguagesList.GetInfByID(LanguageID, "en-us");
-                            if (LanguageInf != null)
+                            var LanguageInfo = LanguagesList.GetInfoByID(LanguageID, "en-us");
+                            if (LanguageInfo != null)
                             {
                                 var MissingFile = false;
                                 var LanguageFileList = new List<string>();
                                 if (VersionItem.Is32Platform)
                                 {
-                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInf.Num + ".cab");
-                                    var Is32BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInf.Num + ".cab");
+                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.Num + ".cab");
+                                    var Is32BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.Num + ".cab");
                                     if (Is32BitLanguageCabExists)
                                     {
-                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInf.Num + ".cab", LanguageInf.ID);
+                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.Num + ".cab", LanguageInfo.ID);
                                         if (FileInfoResult != null)
                                         {
                                             // A language cab must match both the folder version
@@ -167,24 +167,24 @@ namespace OfficeToolPlus.Office
                                             if (!FileInfoResult.Version.Equals(VersionItem.Version, StringComparison.OrdinalIgnoreCase) || FileInfoResult.Is32Platform != VersionItem.Is32Platform)
                                             {
                                                 MissingFile = true;
-                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s32{LanguageInf.Num}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
+                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s32{LanguageInfo.Num}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
                                             }
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInf.Num + ".cab");
-                                    var Is64BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInf.Num + ".cab");
+                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.Num + ".cab");
+                                    var Is64BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.Num + ".cab");
                                     if (Is64BitLanguageCabExists)
                                     {
-                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInf.Num + ".cab", LanguageInf.ID);
+                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.Num + ".cab", LanguageInfo.ID);
                                         if (FileInfoResult != null)
                                         {
                                             if (!FileInfoResult.Version.Equals(VersionItem.Version, StringComparison.OrdinalIgnoreCase) || FileInfoResult.Is32Platform != VersionItem.Is32Platform)
                                             {
                                                 MissingFile = true;
-                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s64{LanguageInf.Num}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
+                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s64{LanguageInfo.Num}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
                                             }
                                         }
                                     }
@@ -206,7 +206,7 @@ namespace OfficeToolPlus.Office
                                 // entry.
                                 if (!MissingFile)
                                 {
-                                    VersionItem.Language.Add(LanguageInf.ID);
+                                    VersionItem.Language.Add(LanguageInfo.ID);
                                 }
                             }
                         }

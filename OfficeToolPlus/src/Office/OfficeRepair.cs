@@ -28,11 +28,11 @@ namespace OfficeToolPlus.Office
         /// </summary>
         public static void RepairActivation()
         {
-            var ServicesControler = new ServiceController { ServiceName = @"sppsvc" };
-            if (ServicesControler.Status == ServiceControllerStatus.Running)
+            var SppService = new ServiceController { ServiceName = @"sppsvc" };
+            if (SppService.Status == ServiceControllerStatus.Running)
             {
-                ServicesControler.Stop();
-                ServicesControler.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 10));
+                SppService.Stop();
+                SppService.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 10));
             }
             using var BaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
 
@@ -70,8 +70,8 @@ namespace OfficeToolPlus.Office
                 }
             }
             // Start is called even if the service was not running before.
-            ServicesControler.Start();
-            ServicesControler.Dispose();
+            SppService.Start();
+            SppService.Dispose();
         }
 
         public static void RepairVBSExtension()

@@ -498,7 +498,7 @@ namespace OfficeToolPlus.Office
         /// Tells whether the official deployment tool can install the edition. An ID missing from
         /// the catalogue answers false, so only listed editions can pass.
         /// </summary>
-        public static bool IsODTSuported(string productID)
+        public static bool IsODTSupported(string productID)
         {
             // Uses the same case-insensitive match as the other lookups. For example,
             // "proplus2021volume" finds the ProPlus2021Volume entry.

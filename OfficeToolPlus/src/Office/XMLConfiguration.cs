@@ -656,9 +656,9 @@ namespace OfficeToolPlus.Office
                 langID = ProductToAddList[0].LanguageID[0];
             }
 
-            LanguageData langInf = LanguagesList.GetInfByID(langID, fallback);
-            installArgument.Add("culture", langInf.ID);
-            installArgument.Add("lcid", langInf.Num.ToString());
+            LanguageData langInfo = LanguagesList.GetInfoByID(langID, fallback);
+            installArgument.Add("culture", langInfo.ID);
+            installArgument.Add("lcid", langInfo.Num.ToString());
 
             if (ProductToAddList.Count != 0)
             {
@@ -671,10 +671,10 @@ namespace OfficeToolPlus.Office
                         // Unlike removal, languages to add are resolved through LanguagesList, and
                         // any ID that returns null is dropped silently. If every language is
                         // dropped, the entry becomes just "ID.16_x-none".
-                        LanguageData LangIDInf = LanguagesList.GetInfByID(elementlanguageID, fallback);
-                        if (LangIDInf != null)
+                        LanguageData LangIDInfo = LanguagesList.GetInfoByID(elementlanguageID, fallback);
+                        if (LangIDInfo != null)
                         {
-                            LangID = LangID + "_" + LangIDInf.ID;
+                            LangID = LangID + "_" + LangIDInfo.ID;
                         }
                     }
                     productID_LangID = productID_LangID + element.ProductID + ".16" + LangID + "_x-none" + "|";

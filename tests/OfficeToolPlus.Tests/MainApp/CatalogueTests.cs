@@ -7,9 +7,9 @@ public class CatalogueTests
     [Fact]
     public void ProductsListKnowsWhichProductsTheDeploymentToolInstalls()
     {
-        Assert.True(ProductsList.IsODTSuported("proplus2021volume"));
-        Assert.False(ProductsList.IsODTSuported("HomeBusinessPipcRetail"));
-        Assert.False(ProductsList.IsODTSuported("NoSuchProduct"));
+        Assert.True(ProductsList.IsODTSupported("proplus2021volume"));
+        Assert.False(ProductsList.IsODTSupported("HomeBusinessPipcRetail"));
+        Assert.False(ProductsList.IsODTSupported("NoSuchProduct"));
     }
 
     [Fact]

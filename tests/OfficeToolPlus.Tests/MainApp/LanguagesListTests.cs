@@ -8,7 +8,7 @@ public class LanguagesListTests
     [Fact]
     public void AKnownIdGivesItsLcidIgnoringCase()
     {
-        var language = LanguagesList.GetInfByID("FR-fr", "en-us")!;
+        var language = LanguagesList.GetInfoByID("FR-fr", "en-us")!;
 
         Assert.Equal("fr-fr", language.ID);
         Assert.Equal(1036, language.Num);
@@ -18,15 +18,15 @@ public class LanguagesListTests
     [Fact]
     public void AMatchIdGivesTheOsLanguageOrTheFallback()
     {
-        var osLanguage = LanguagesList.GetInfByID(CultureInfo.InstalledUICulture.Name, "xx-xx");
+        var osLanguage = LanguagesList.GetInfoByID(CultureInfo.InstalledUICulture.Name, "xx-xx");
 
-        Assert.Equal(osLanguage?.ID ?? "de-de", LanguagesList.GetInfByID("MatchOS", "de-de")!.ID);
-        Assert.Equal(osLanguage?.ID ?? "ja-jp", LanguagesList.GetInfByID("MatchInstalled", "ja-jp")!.ID);
+        Assert.Equal(osLanguage?.ID ?? "de-de", LanguagesList.GetInfoByID("MatchOS", "de-de")!.ID);
+        Assert.Equal(osLanguage?.ID ?? "ja-jp", LanguagesList.GetInfoByID("MatchInstalled", "ja-jp")!.ID);
     }
 
     [Fact]
     public void AnUnknownIdGivesNull()
     {
-        Assert.Null(LanguagesList.GetInfByID("x-none", "en-us"));
+        Assert.Null(LanguagesList.GetInfoByID("x-none", "en-us"));
     }
 }

@@ -86,7 +86,7 @@ namespace OfficeToolPlus.Core.Helper
         /// </summary>
         public static void Deploy(XMLConfiguration configuration, Action<string> progress)
         {
-            if (configuration.GetProductsToAdd().All(product => ProductsList.IsODTSuported(product.ProductID)))
+            if (configuration.GetProductsToAdd().All(product => ProductsList.IsODTSupported(product.ProductID)))
             {
                 configuration.CreateXMLFile(AppData.TempInfo.FullName, "Configuration.xml");
                 RunProgram("setup.exe", $"/configure \"{AppData.TempInfo.FullName}\\Configuration.xml\"", progress);

@@ -9,7 +9,7 @@ namespace OfficeToolPlus.Functions.Logger
     {
         public DateTime DateTime { get; set; }
 
-        public LogLevel LogLvel { get; set; }
+        public LogLevel LogLevel { get; set; }
 
         public string Action { get; set; }
 

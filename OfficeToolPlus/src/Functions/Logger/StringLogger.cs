@@ -21,7 +21,7 @@ namespace OfficeToolPlus.Functions.Logger
             var data = new LogData
             {
                 DateTime = System.DateTime.Now,
-                LogLvel = logLevel,
+                LogLevel = logLevel,
                 Action = Action,
                 LogMessage = Message
             };
@@ -45,7 +45,7 @@ namespace OfficeToolPlus.Functions.Logger
         private static string Format(LogData data)
         {
             // The "s" format writes sortable local time, for example 2020-05-01T13:45:00.
-            return $"{data.DateTime:s}\t{data.LogLvel}\t{data.Action}\t{data.LogMessage}";
+            return $"{data.DateTime:s}\t{data.LogLevel}\t{data.Action}\t{data.LogMessage}";
         }
     }
 }

@@ -30,7 +30,7 @@ public class AppConfig
 
     internal List<AppLauncher> appLaunchers = new();
 
-    internal string? OnlineResouce = string.Empty;
+    internal string? OnlineResource = string.Empty;
 
     internal string? ImageLink = string.Empty;
 
@@ -268,7 +268,7 @@ public class AppConfig
             AppData.AppHelpContent.Add(tip.Name.LocalName, tip.Value);
         }
 
-        if (root.Element("Resource") != null) OnlineResouce = root.Element("Resource")?.Attribute("Link")!.Value;
+        if (root.Element("Resource") != null) OnlineResource = root.Element("Resource")?.Attribute("Link")!.Value;
         // A stored user background takes precedence, so server images load only when none is set.
         if (string.IsNullOrEmpty(ImageLink))
         {

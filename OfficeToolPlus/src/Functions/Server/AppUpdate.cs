@@ -255,7 +255,7 @@ public class AppUpdate : IDisposable
                     if (File.Exists(fileName))
                     {
                         // A file that already matches the listed hash needs no update.
-                        if (new CheckHash(fileName, HashType.SHA256).CheckVaule(filesList[i].FileHash))
+                        if (new CheckHash(fileName, HashType.SHA256).CheckValue(filesList[i].FileHash))
                         {
                             filesList.Remove(fileList);
                             continue;
@@ -366,7 +366,7 @@ public class AppUpdate : IDisposable
                     }
 
                     if (new CheckHash(AppData.TempInfo.FullName + "\\" + fileList.FileName, HashType.SHA256)
-                        .CheckVaule(fileList.FileHash))
+                        .CheckValue(fileList.FileHash))
                     {
                         if (!fileList.IsMainModule)
                         {
