@@ -10,7 +10,7 @@ namespace OfficeToolPlus.Office
     /// </summary>
     public static class LanguagesList
     {
-        public static List<LanguageData> Languages { get; } = new (string ID, int Num, LanguageType Type)[]
+        public static List<LanguageData> Languages { get; } = new (string ID, int LCID, LanguageType Type)[]
         {
             ("ar-sa", 1025, LanguageType.Full), ("bg-bg", 1026, LanguageType.Full), ("zh-cn", 2052, LanguageType.Full),
             ("zh-tw", 1028, LanguageType.Full), ("hr-hr", 1050, LanguageType.Full), ("cs-cz", 1029, LanguageType.Full),
@@ -41,7 +41,7 @@ namespace OfficeToolPlus.Office
             ("si-lk", 1115, LanguageType.Partial), ("ta-in", 1097, LanguageType.Partial), ("tt-ru", 1092, LanguageType.Partial),
             ("te-in", 1098, LanguageType.Partial), ("ur-pk", 1056, LanguageType.Partial), ("uz-latn-uz", 1091, LanguageType.Partial),
             ("cy-gb", 1106, LanguageType.Partial)
-        }.Select(l => new LanguageData { ID = l.ID, Num = l.Num, Type = l.Type }).ToList();
+        }.Select(l => new LanguageData { ID = l.ID, LCID = l.LCID, Type = l.Type }).ToList();
 
         /// <summary>
         /// The language with this ID, ignoring case, or null when Office has no such language. A

@@ -23,7 +23,7 @@ namespace OfficeToolPlus.Office
         public string UpdateChannel { get; private set; } = null!;
 
         private readonly ILogger stringLogger = new StringLogger();
-        private readonly string baseURL = string.Empty;
+        private readonly string baseKeyPath = string.Empty;
         /// <summary>
         /// Tries the 64-bit location first, then the WOW6432Node copy that a 32-bit install uses.
         /// When neither exists, HasOffice stays false and the string properties stay null despite
@@ -32,14 +32,14 @@ namespace OfficeToolPlus.Office
         public OfficeConfiguration()
         {
             //loads Office data
-            baseURL = @"SOFTWARE\Microsoft\Office\ClickToRun";
+            baseKeyPath = @"SOFTWARE\Microsoft\Office\ClickToRun";
             using (RegistryKey lmbase = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
             {
-                RegistryKey crRegistryKey = lmbase.OpenSubKey(baseURL + @"\Configuration");
+                RegistryKey crRegistryKey = lmbase.OpenSubKey(baseKeyPath + @"\Configuration");
                 if (crRegistryKey is null)
                 {
-                    baseURL = @"SOFTWARE\WOW6432Node\Microsoft\Office\ClickToRun";
-                    crRegistryKey = lmbase.OpenSubKey(baseURL + @"\Configuration");
+                    baseKeyPath = @"SOFTWARE\WOW6432Node\Microsoft\Office\ClickToRun";
+                    crRegistryKey = lmbase.OpenSubKey(baseKeyPath + @"\Configuration");
                 }
 
                 if (crRegistryKey != null)
@@ -54,7 +54,7 @@ namespace OfficeToolPlus.Office
                         UpdateChannel = crRegistryKey.GetValue("UpdateChannel", string.Empty).ToString();
                         if (!string.IsNullOrEmpty(this.ClickToRunLanguage)) Languages.Add(ClickToRunLanguage);
 
-                        RegistryKey productReleaseRegistryKey = lmbase.OpenSubKey(baseURL + @"\ProductReleaseIDs");
+                        RegistryKey productReleaseRegistryKey = lmbase.OpenSubKey(baseKeyPath + @"\ProductReleaseIDs");
                         if (productReleaseRegistryKey is not null)
                         {
                             // ActiveConfiguration names the subkey that holds the installed
@@ -62,7 +62,7 @@ namespace OfficeToolPlus.Office
                             // normally opens nothing and falls through to the fallback below.
                             using RegistryKey productReleaseIDsKey = productReleaseRegistryKey;
                             productReleaseRegistryKey = lmbase.OpenSubKey(
-                                $@"{baseURL}\ProductReleaseIDs\{productReleaseIDsKey.GetValue("ActiveConfiguration", "null")}");
+                                $@"{baseKeyPath}\ProductReleaseIDs\{productReleaseIDsKey.GetValue("ActiveConfiguration", "null")}");
                         }
                         if (productReleaseRegistryKey is not null)
                         {
@@ -148,7 +148,7 @@ namespace OfficeToolPlus.Office
             {
                 using (RegistryKey lmbase = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                 {
-                    using (RegistryKey crRegistryKey = lmbase.OpenSubKey(baseURL + @"\Configuration", true))
+                    using (RegistryKey crRegistryKey = lmbase.OpenSubKey(baseKeyPath + @"\Configuration", true))
                     {
                         try
                         {
@@ -159,7 +159,7 @@ namespace OfficeToolPlus.Office
                             {
                                 crRegistryKey.DeleteValue("UpdateUrl", false);
                                 crRegistryKey.DeleteValue("UpdateToVersion", false);
-                                using RegistryKey updatesRegistryKey = lmbase.OpenSubKey(baseURL + @"\Updates", true);
+                                using RegistryKey updatesRegistryKey = lmbase.OpenSubKey(baseKeyPath + @"\Updates", true);
                                 updatesRegistryKey?.DeleteValue("UpdateToVersion", false);
                             }
                             crRegistryKey.SetValue("UpdateChannel", channelData);
@@ -202,7 +202,7 @@ namespace OfficeToolPlus.Office
                 {
                     using (RegistryKey cubase = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64))
                     {
-                        using (RegistryKey crRegistryKey = lmbase.OpenSubKey(baseURL + @"\Configuration", true))
+                        using (RegistryKey crRegistryKey = lmbase.OpenSubKey(baseKeyPath + @"\Configuration", true))
                         {
                             try
                             {
@@ -215,19 +215,19 @@ namespace OfficeToolPlus.Office
                                         else
                                             crRegistryKey.SetValue(item.ProductID + ".EmailAddress", ownerName);
                                     }
-                                    using RegistryKey tlmRegistryKey = cubase.OpenSubKey(
+                                    using RegistryKey emailMappingRegistryKey = cubase.OpenSubKey(
                                         @"SOFTWARE\Microsoft\Office\16.0\Common\Licensing\LicensingNext\LicenseIdToEmailMapping",
                                         true);
                                     // The licensing key exists only for some sign-in setups, so a
                                     // missing key is skipped rather than treated as an error.
-                                    if (tlmRegistryKey is not null)
+                                    if (emailMappingRegistryKey is not null)
                                     {
-                                        foreach (string licensingNextMappingName in tlmRegistryKey.GetValueNames())
+                                        foreach (string licensingNextMappingName in emailMappingRegistryKey.GetValueNames())
                                         {
                                             if (string.IsNullOrEmpty(ownerName))
-                                                tlmRegistryKey.DeleteValue(licensingNextMappingName, false);
+                                                emailMappingRegistryKey.DeleteValue(licensingNextMappingName, false);
                                             else
-                                                tlmRegistryKey.SetValue(licensingNextMappingName, ownerName);
+                                                emailMappingRegistryKey.SetValue(licensingNextMappingName, ownerName);
                                         }
                                     }
                                 }

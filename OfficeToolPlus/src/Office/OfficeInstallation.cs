@@ -154,11 +154,11 @@ namespace OfficeToolPlus.Office
                                 var LanguageFileList = new List<string>();
                                 if (VersionItem.Is32Platform)
                                 {
-                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.Num + ".cab");
-                                    var Is32BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.Num + ".cab");
+                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.LCID + ".cab");
+                                    var Is32BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.LCID + ".cab");
                                     if (Is32BitLanguageCabExists)
                                     {
-                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.Num + ".cab", LanguageInfo.ID);
+                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s32" + LanguageInfo.LCID + ".cab", LanguageInfo.ID);
                                         if (FileInfoResult != null)
                                         {
                                             // A language cab must match both the folder version
@@ -167,24 +167,24 @@ namespace OfficeToolPlus.Office
                                             if (!FileInfoResult.Version.Equals(VersionItem.Version, StringComparison.OrdinalIgnoreCase) || FileInfoResult.Is32Platform != VersionItem.Is32Platform)
                                             {
                                                 MissingFile = true;
-                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s32{LanguageInfo.Num}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
+                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s32{LanguageInfo.LCID}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
                                             }
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.Num + ".cab");
-                                    var Is64BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.Num + ".cab");
+                                    LanguageFileList.Add(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.LCID + ".cab");
+                                    var Is64BitLanguageCabExists = File.Exists(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.LCID + ".cab");
                                     if (Is64BitLanguageCabExists)
                                     {
-                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.Num + ".cab", LanguageInfo.ID);
+                                        var FileInfoResult = CheckFileInfo(InstallationPath + @"\Office\Data\" + VersionItem.Version + @"\s64" + LanguageInfo.LCID + ".cab", LanguageInfo.ID);
                                         if (FileInfoResult != null)
                                         {
                                             if (!FileInfoResult.Version.Equals(VersionItem.Version, StringComparison.OrdinalIgnoreCase) || FileInfoResult.Is32Platform != VersionItem.Is32Platform)
                                             {
                                                 MissingFile = true;
-                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s64{LanguageInfo.Num}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
+                                                stringLogger.LogMessage(LogLevel.Warning, "CheckInstallation", $"File information mismatch: {VersionItem.Version}\\s64{LanguageInfo.LCID}.cab, target is: {FileInfoResult.Version}, is x86: {FileInfoResult.Is32Platform}");
                                             }
                                         }
                                     }
@@ -235,12 +235,12 @@ namespace OfficeToolPlus.Office
             }
             try
             {
-                using var Program = new Process
+                using var ExpandProcess = new Process
                 {
                     StartInfo = { FileName = "expand", UseShellExecute = true, WindowStyle = ProcessWindowStyle.Hidden, Arguments = $"\"{filePath}\" -F:{InfoFileName} \"{AppData.TempInfo.FullName}\"" }
                 };
-                Program.Start();
-                Program.WaitForExit();
+                ExpandProcess.Start();
+                ExpandProcess.WaitForExit();
 
                 // The exit code of expand is not checked, so the extracted file's presence is the
                 // only sign that extraction worked.

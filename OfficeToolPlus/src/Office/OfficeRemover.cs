@@ -107,10 +107,10 @@ namespace OfficeToolPlus.Office
                     "delete ose",
                 };
 
-                foreach (string service2 in services)
+                foreach (string serviceCommand in services)
                 {
                     process.StartInfo.FileName = "sc";
-                    process.StartInfo.Arguments = service2;
+                    process.StartInfo.Arguments = serviceCommand;
                     process.Start();
                     process.BeginOutputReadLine();
                     process.WaitForExit();
@@ -162,17 +162,17 @@ namespace OfficeToolPlus.Office
                 "ose00000",
                 "firstrun"
             };
-            Process[] gProcessList = Process.GetProcesses();
-            foreach (Process process2 in gProcessList)
+            Process[] processList = Process.GetProcesses();
+            foreach (Process runningProcess in processList)
             {
                 // ProcessName has no ".exe" and its case varies, so it is lowered with a fixed
                 // culture before the lookup. A culture-sensitive ToLower could turn "I" into a
                 // different letter under some locales and miss a match.
-                if (processes.Contains(process2.ProcessName.ToLower(new CultureInfo("en-US", false))))
+                if (processes.Contains(runningProcess.ProcessName.ToLower(new CultureInfo("en-US", false))))
                 {
                     try
                     {
-                        process2.Kill();
+                        runningProcess.Kill();
                     }
                     catch (Exception ex)
                     {
@@ -240,46 +240,46 @@ namespace OfficeToolPlus.Office
 
             // Entries in this batch use mode 0, which deletes the exact named key. The trailing
             // backslash in each name is accepted as part of the subkey path.
-            RegInfo regInfo = new RegInfo();
-            regInfo.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft", "Office\\");
-            regInfo.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft", "AppVISV\\");
-            regInfo.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft", "Office\\");
-            regInfo.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft", "AppVISV\\");
-            regInfo.AddInfo(RegistryHive.LocalMachine, "SYSTEM\\CurrentControlSet\\Services", "ose\\");
-            regInfo.AddInfo(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft", "Office\\");
+            RegInfo namedKeys = new RegInfo();
+            namedKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft", "Office\\");
+            namedKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft", "AppVISV\\");
+            namedKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft", "Office\\");
+            namedKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft", "AppVISV\\");
+            namedKeys.AddInfo(RegistryHive.LocalMachine, "SYSTEM\\CurrentControlSet\\Services", "ose\\");
+            namedKeys.AddInfo(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft", "Office\\");
 
             // Entries in this batch use mode 1, which deletes every direct subkey whose name
             // contains the string, ignoring case. A short string such as "0FF1CE" matches many
             // product keys at once.
-            RegInfo regInfo1 = new RegInfo();
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Office");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Office");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Visio");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Visio");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Project");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Project");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Office\\Delivery\\SourceEngine\\Downloads", "0FF1CE}-");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "0FF1CE");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Installer\\Upgrade Codes", "F01FEC");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products", "F01FEC");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Office\\Delivery\\SourceEngine\\Downloads", "0FF1CE}-");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "0FF1CE");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\Upgrade Codes", "F01FEC");
-            regInfo1.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products", "F01FEC");
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\Features", "F01FEC");
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\Products", "F01FEC");
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\UpgradeCodes", "F01FEC");
+            RegInfo matchingKeys = new RegInfo();
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Office");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Office");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Visio");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Visio");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Project");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "Microsoft Project");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Office\\Delivery\\SourceEngine\\Downloads", "0FF1CE}-");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "0FF1CE");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Installer\\Upgrade Codes", "F01FEC");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products", "F01FEC");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Office\\Delivery\\SourceEngine\\Downloads", "0FF1CE}-");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "0FF1CE");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\Upgrade Codes", "F01FEC");
+            matchingKeys.AddInfo(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products", "F01FEC");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\Features", "F01FEC");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\Products", "F01FEC");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\UpgradeCodes", "F01FEC");
 
             // Removes uninstall entries by the content of their UninstallString rather than by key
             // name, because these entries can sit under any key name.
             DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "UninstallString", "Office Setup Controller\\Setup.exe");
             DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall", "UninstallString", "Office Setup Controller\\Setup.exe");
 
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office16");
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office15");
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office14");
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office12");
-            regInfo1.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office11");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office16");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office15");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office14");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office12");
+            matchingKeys.AddInfo(RegistryHive.ClassesRoot, "Installer\\Win32Assemblies", "Office11");
 
             foreach (ProductInfo product in ProductsList.Products)
             {
@@ -289,7 +289,7 @@ namespace OfficeToolPlus.Office
                 catch (Exception ex) { OnProgress(ex.Message); }
             }
 
-            foreach (RegInfo item in regInfo.GetList())
+            foreach (RegInfo item in namedKeys.GetList())
             {
                 try
                 {
@@ -301,15 +301,15 @@ namespace OfficeToolPlus.Office
                 }
             }
 
-            foreach (RegInfo item2 in regInfo1.GetList())
+            foreach (RegInfo item in matchingKeys.GetList())
             {
                 try
                 {
-                    DeleteRegistryKey(item2.RegistryHive, item2.RegPath, item2.RegValue, 1);
+                    DeleteRegistryKey(item.RegistryHive, item.RegPath, item.RegValue, 1);
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    OnProgress("Error (" + item2.RegPath + "\\" + item2.RegValue + "): " + ex2.Message);
+                    OnProgress("Error (" + item.RegPath + "\\" + item.RegValue + "): " + ex.Message);
                 }
             }
 
@@ -334,10 +334,10 @@ namespace OfficeToolPlus.Office
             if (programFilesX64 == null) throw new ArgumentNullException(nameof(programFilesX64), "Value is null, please check your system variables.");
             if (commonFilesX64 == null) throw new ArgumentNullException(nameof(commonFilesX64), "Value is null, please check your system variables.");
 
-            foreach (Process process3 in Process.GetProcessesByName("explorer"))
+            foreach (Process explorer in Process.GetProcessesByName("explorer"))
             {
                 // Any failure here is not caught and ends the whole removal.
-                process3.Kill();
+                explorer.Kill();
             }
 
             // Gives explorer time to exit and release its file handles before the deletions start.

@@ -45,8 +45,8 @@ namespace OfficeToolPlus.Office
             KMSRegistry.DeleteValue("KeyManagementServicePort", false);
             KMSRegistry.DeleteSubKeyTree("0ff1ce15-a989-479d-af46-f275c6370663", false);
 
-            using var KMSIEOS = BaseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Image File Execution Options", RegistryKeyPermissionCheck.ReadWriteSubTree);
-            KMSIEOS!.DeleteSubKeyTree("SppExtComObj.exe", false);
+            using var IFEORegistry = BaseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Image File Execution Options", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            IFEORegistry!.DeleteSubKeyTree("SppExtComObj.exe", false);
             // Sysnative maps to the native System32 only for a 32-bit process on 64-bit Windows.
             var DLLPath = Environment.GetFolderPath(Environment.SpecialFolder.Windows) + @"\Sysnative\SppExtComObjHook.dll";
             if (File.Exists(DLLPath))
@@ -146,8 +146,8 @@ namespace OfficeToolPlus.Office
             if (Environment.Is64BitOperatingSystem)
             {
                 Program = @"Program Files (x86)";
-                var BaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-                var Registry64 = BaseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion", RegistryKeyPermissionCheck.ReadWriteSubTree);
+                var BaseKey64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+                var Registry64 = BaseKey64.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion", RegistryKeyPermissionCheck.ReadWriteSubTree);
                 Registry64!.SetValue("CommonFilesDir", SystemRootDrive + @"Program Files\Common Files");
                 Registry64.SetValue("CommonFilesDir (x86)", SystemRootDrive + @"Program Files (x86)\Common Files");
                 Registry64.SetValue("CommonW6432Dir", SystemRootDrive + @"Program Files\Common Files");
@@ -156,12 +156,12 @@ namespace OfficeToolPlus.Office
                 Registry64.SetValue("ProgramFilesPath", @"%ProgramFiles%");
                 Registry64.SetValue("ProgramW6432Dir", SystemRootDrive + @"Program Files");
                 Registry64.Close();
-                BaseKey.Close();
+                BaseKey64.Close();
             }
             // The 32-bit view is written on both kinds of system. On 32-bit Windows, Program stays
             // "Program Files".
-            var BaseKey2 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-            var Registry32 = BaseKey2.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            var BaseKey32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+            var Registry32 = BaseKey32.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion", RegistryKeyPermissionCheck.ReadWriteSubTree);
 
             if (Environment.Is64BitOperatingSystem)
             {
@@ -178,13 +178,13 @@ namespace OfficeToolPlus.Office
             Registry32.SetValue("ProgramFilesDir", SystemRootDrive + Program);
             Registry32.SetValue("ProgramW6432Dir", SystemRootDrive + @"Program Files");
             Registry32.Close();
-            BaseKey2.Close();
+            BaseKey32.Close();
         }
 
         public static void RestoreOfficeSettings()
         {
-            var BaseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
-            var OfficeRegistry = BaseKey.OpenSubKey(@"Software\Microsoft\Office", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            var UserBaseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+            var OfficeRegistry = UserBaseKey.OpenSubKey(@"Software\Microsoft\Office", RegistryKeyPermissionCheck.ReadWriteSubTree);
             if (OfficeRegistry != null)
             {
                 // Deletes the per-user 16.0 settings tree, and false ignores a missing key.
@@ -192,19 +192,19 @@ namespace OfficeToolPlus.Office
                 OfficeRegistry.Close();
             }
 
-            var BaseKey2 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+            var MachineBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
             // Only the subkeys are removed, so the User Settings key itself stays in place.
-            var OfficeRegistry2 = BaseKey2.OpenSubKey(@"Software\WOW6432Node\Microsoft\Office\16.0\User Settings", RegistryKeyPermissionCheck.ReadWriteSubTree);
-            if (OfficeRegistry2 != null)
+            var UserSettingsRegistry = MachineBaseKey.OpenSubKey(@"Software\WOW6432Node\Microsoft\Office\16.0\User Settings", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            if (UserSettingsRegistry != null)
             {
-                var SubKeyList = OfficeRegistry2.GetSubKeyNames();
+                var SubKeyList = UserSettingsRegistry.GetSubKeyNames();
                 foreach (var SubKeyItem in SubKeyList)
                 {
-                    OfficeRegistry2.DeleteSubKeyTree(SubKeyItem, false);
+                    UserSettingsRegistry.DeleteSubKeyTree(SubKeyItem, false);
                 }
-                OfficeRegistry2.Close();
+                UserSettingsRegistry.Close();
             }
-            BaseKey2.Close();
+            MachineBaseKey.Close();
 
             var Path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             // Failures such as files held by a running program are swallowed, so a restore never

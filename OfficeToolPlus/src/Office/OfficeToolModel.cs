@@ -59,7 +59,7 @@ namespace OfficeToolPlus.Office
 
         public string ID { get; set; } = string.Empty;
 
-        public int Num { get; set; }
+        public int LCID { get; set; }
 
         public LanguageType Type { get; set; }
     }

@@ -47,7 +47,7 @@ namespace OfficeToolPlus.Office
         public static string GetChannelVersion(string channelFFN, Version? systemVersion = null,
             List<string>? targetProducts = null, List<string>? targetLanguage = null)
         {
-            Dictionary<int, string> dictionary = new();
+            Dictionary<int, string> buildsByThrottleLevel = new();
 
             JsonDocumentOptions jsonDocumentOptions = new()
             {
@@ -61,11 +61,11 @@ namespace OfficeToolPlus.Office
                 if (updateInfo.GetProperty("FFN").GetString()!.Equals(channelFFN, StringComparison.OrdinalIgnoreCase))
                 {
                     bool isDefault = updateInfo.GetProperty("IsDefault").GetBoolean();
-                    bool flag = false;
+                    bool mismatch = false;
                     // Entries with IsDefault true are matched only while no build has been
                     // collected yet; once one is stored, later default entries are skipped and
                     // only the non-default, targeted entries can still add builds.
-                    if (isDefault == false || dictionary.Count == 0)
+                    if (isDefault == false || buildsByThrottleLevel.Count == 0)
                     {
                         foreach (JsonElement product in updateInfo.GetProperty("OfficeProductNames").EnumerateArray())
                         {
@@ -75,7 +75,7 @@ namespace OfficeToolPlus.Office
                             if (targetProducts == null || targetProducts.Count == 0)
                             {
                                 isDefault = false;
-                                flag = true;
+                                mismatch = true;
                                 break;
                             }
                             string? productName = product.GetString();
@@ -85,15 +85,15 @@ namespace OfficeToolPlus.Office
                             if (targetProducts.Contains(productName!.Remove(productName.Length - 3)))
                             {
                                 isDefault = true;
-                                flag = false;
+                                mismatch = false;
                                 break;
                             }
                             isDefault = false;
-                            flag = true;
+                            mismatch = true;
                         }
-                        // A false isDefault together with a set flag means no product (or culture)
-                        // matched, so this entry is left out.
-                        if (!isDefault && flag)
+                        // A false isDefault with mismatch set means no product (or culture) matched,
+                        // so this entry is left out.
+                        if (!isDefault && mismatch)
                         {
                             continue;
                         }
@@ -102,7 +102,7 @@ namespace OfficeToolPlus.Office
                             if (targetLanguage == null || targetLanguage.Count == 0)
                             {
                                 isDefault = false;
-                                flag = true;
+                                mismatch = true;
                                 break;
                             }
                             // Cultures are lowered before lookup, so targetLanguage must hold
@@ -110,13 +110,13 @@ namespace OfficeToolPlus.Office
                             if (targetLanguage.Contains(culture.GetString()!.ToLower()))
                             {
                                 isDefault = true;
-                                flag = false;
+                                mismatch = false;
                                 break;
                             }
                             isDefault = false;
-                            flag = true;
+                            mismatch = true;
                         }
-                        if (!isDefault && flag)
+                        if (!isDefault && mismatch)
                         {
                             continue;
                         }
@@ -155,15 +155,15 @@ namespace OfficeToolPlus.Office
                         }
                         // Only entries that passed the product, culture and OS checks reach here;
                         // a repeated throttle level keeps the last build seen.
-                        if (isDefault && !flag)
+                        if (isDefault && !mismatch)
                         {
-                            if (dictionary.ContainsKey(updateInfo.GetProperty("ThrottleLevel").GetInt32()))
+                            if (buildsByThrottleLevel.ContainsKey(updateInfo.GetProperty("ThrottleLevel").GetInt32()))
                             {
-                                dictionary[updateInfo.GetProperty("ThrottleLevel").GetInt32()] = updateInfo.GetProperty("AvailableBuild").GetString()!;
+                                buildsByThrottleLevel[updateInfo.GetProperty("ThrottleLevel").GetInt32()] = updateInfo.GetProperty("AvailableBuild").GetString()!;
                             }
                             else
                             {
-                                dictionary.TryAdd(updateInfo.GetProperty("ThrottleLevel").GetInt32(), updateInfo.GetProperty("AvailableBuild").GetString()!);
+                                buildsByThrottleLevel.TryAdd(updateInfo.GetProperty("ThrottleLevel").GetInt32(), updateInfo.GetProperty("AvailableBuild").GetString()!);
                             }
                         }
                     }
@@ -171,19 +171,19 @@ namespace OfficeToolPlus.Office
             }
 
             // No matching entry gives an empty string rather than null.
-            if (dictionary.Count == 0)
+            if (buildsByThrottleLevel.Count == 0)
             {
                 return string.Empty;
             }
             // The build with the highest throttle level wins, whatever that level is.
             int maxThrottleLevel = int.MinValue;
             string result = string.Empty;
-            foreach (int throttleLevel in dictionary.Keys)
+            foreach (int throttleLevel in buildsByThrottleLevel.Keys)
             {
                 if (throttleLevel > maxThrottleLevel)
                 {
                     maxThrottleLevel = throttleLevel;
-                    result = dictionary[throttleLevel]!;
+                    result = buildsByThrottleLevel[throttleLevel]!;
                 }
             }
             return result;

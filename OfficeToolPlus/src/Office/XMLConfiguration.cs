@@ -113,23 +113,23 @@ namespace OfficeToolPlus.Office
                 AllowCdnFallback = false;
             }
 
-            var xws = new XmlWriterSettings() { Encoding = new UTF8Encoding(true), Indent = true, OmitXmlDeclaration = true };
+            var writerSettings = new XmlWriterSettings() { Encoding = new UTF8Encoding(true), Indent = true, OmitXmlDeclaration = true };
 
             #region 预处理 XElement
 
-            var xele = new XElement("Configuration");
+            var configurationEle = new XElement("Configuration");
 
             if (!string.IsNullOrEmpty(Description))
             {
-                var Info = new XElement("Info", new XAttribute("Description", Description));
-                xele.Add(Info);
+                var infoEle = new XElement("Info", new XAttribute("Description", Description));
+                configurationEle.Add(infoEle);
             }
 
             // An Add section is also written when only MigrateArch is set, so the architecture
             // change can be requested with no products listed.
             if (ProductToAddList.Count != 0 || MigrateArch)
             {
-                var Add = new XElement("Add", new XAttribute("OfficeClientEdition", OfficeClientEdition),
+                var addEle = new XElement("Add", new XAttribute("OfficeClientEdition", OfficeClientEdition),
                                         new XAttribute("Channel", Channel),
                                         new XAttribute("SourcePath", SourcePath),
                                         new XAttribute("DownloadPath", DownloadPath),
@@ -143,30 +143,30 @@ namespace OfficeToolPlus.Office
                 // "False". An unset option is left out too, because ToString of a null bool? gives
                 // an empty string. Example: ForceUpgrade=false gives "" and the attribute is
                 // dropped, while true gives "True" and it is kept.
-                Add = new XElement("Add", Add.Attributes().Where(element => !string.IsNullOrEmpty(element.Value)));
+                addEle = new XElement("Add", addEle.Attributes().Where(element => !string.IsNullOrEmpty(element.Value)));
 
                 foreach (var product in ProductToAddList)
                 {
-                    var langEle = new XElement("Product");
+                    var languageHolder = new XElement("Product");
                     foreach (var langID in product.LanguageID.Distinct().ToList())
                     {
-                        XElement LangEle;
+                        XElement languageEle;
                         // The fallback attribute is only attached to a MatchOS language. The
                         // single FallbackLanguage field applies to every product that uses
                         // MatchOS.
                         if (langID.Equals("MatchOS", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(FallbackLanguage))
                         {
-                            LangEle = new XElement("Language",
+                            languageEle = new XElement("Language",
                                 new XAttribute("ID", langID),
                                 new XAttribute("Fallback", FallbackLanguage));
                         }
                         else
                         {
-                            LangEle = new XElement("Language",
+                            languageEle = new XElement("Language",
                                 new XAttribute("ID", langID));
                         }
 
-                        langEle.Add(LangEle);
+                        languageHolder.Add(languageEle);
                     }
 
                      // The language elements are collected in a temporary "Product" element and
@@ -174,7 +174,7 @@ namespace OfficeToolPlus.Office
                      // de-duplicated.
                      var prodEle = new XElement("Product",
                                 new XAttribute("ID", product.ProductID),
-                                from el in langEle.Elements() select el);
+                                from el in languageHolder.Elements() select el);
 
                     foreach (var excludeApp in product.ExcludeApps.Where(id => !string.IsNullOrEmpty(id)))
                     {
@@ -189,12 +189,12 @@ namespace OfficeToolPlus.Office
                     {
                         prodEle.SetAttributeValue("PIDKEY", product.MAK);
                     }
-                    Add.Add(prodEle);
+                    addEle.Add(prodEle);
                 }
 
-                if (Add.HasAttributes || Add.HasElements)
+                if (addEle.HasAttributes || addEle.HasElements)
                 {
-                    xele.Add(Add);
+                    configurationEle.Add(addEle);
                 }
             }
 
@@ -204,29 +204,29 @@ namespace OfficeToolPlus.Office
                 // When it does, the individual products are not written.
                 if (RemoveAllOffice)
                 {
-                    var Remove = new XElement("Remove", new XAttribute("All", "TRUE"));
-                    xele.Add(Remove);
+                    var removeEle = new XElement("Remove", new XAttribute("All", "TRUE"));
+                    configurationEle.Add(removeEle);
                 } 
                 else
                 {
-                    var Remove = new XElement("Remove", new XAttribute("All", "FALSE"));
+                    var removeEle = new XElement("Remove", new XAttribute("All", "FALSE"));
                     foreach (var product in ProductToRemoveList)
                     {
-                        var langEle = new XElement("Product");
+                        var languageHolder = new XElement("Product");
                         foreach (var langID in product.LanguageID.Distinct().ToList())
                         {
-                            XElement LangEle = new XElement("Language",
+                            XElement languageEle = new XElement("Language",
                                 new XAttribute("ID", langID));
-                            langEle.Add(LangEle);
+                            languageHolder.Add(languageEle);
                         }
 
                         var prodEle = new XElement("Product",
                             new XAttribute("ID", product.ProductID),
-                            from el in langEle.Elements() select el);
+                            from el in languageHolder.Elements() select el);
 
-                        Remove.Add(prodEle);
+                        removeEle.Add(prodEle);
                     }
-                    xele.Add(Remove);
+                    configurationEle.Add(removeEle);
                 }
             }
 
@@ -241,21 +241,21 @@ namespace OfficeToolPlus.Office
                 // Level is written only as "None" and AcceptEULA only when true. Empty values are
                 // dropped just below, so the Display element appears only if at least one of them
                 // survives.
-                var displayele = new XElement("Display", new XAttribute("Level", info),
+                var displayEle = new XElement("Display", new XAttribute("Level", info),
                     new XAttribute("AcceptEULA", AcceptEULA.ToString().Replace("False", "",StringComparison.OrdinalIgnoreCase)));
-                displayele = new XElement("Display", displayele.Attributes().Where(el => !string.IsNullOrEmpty(el.Value)));
+                displayEle = new XElement("Display", displayEle.Attributes().Where(el => !string.IsNullOrEmpty(el.Value)));
 
-                if (displayele.HasAttributes)
+                if (displayEle.HasAttributes)
                 {
-                    xele.Add(displayele);
+                    configurationEle.Add(displayEle);
                 }
             }
 
             for (int i = 0; i < PropertyList.Count; i++)
             {
-                var posIndx = new XElement("Property", new XAttribute("Name", PropertyList[i].Name),
+                var propertyEle = new XElement("Property", new XAttribute("Name", PropertyList[i].Name),
                     new XAttribute("Value", PropertyList[i].Value));
-                xele.Add(posIndx);
+                configurationEle.Add(propertyEle);
             }
 
             // Each update setting is omitted when unset. The Updates element is written only if
@@ -268,7 +268,7 @@ namespace OfficeToolPlus.Office
             updates = new XElement("Updates", updates.Attributes().Where(el=> !string.IsNullOrEmpty(el.Value)));
             if (updates.HasAttributes)
             {
-                xele.Add(updates);
+                configurationEle.Add(updates);
             }
 
             if (RemoveMSI)
@@ -276,10 +276,10 @@ namespace OfficeToolPlus.Office
                 var removeMsi = new XElement("RemoveMSI");
                 foreach (var productID in IgnoreProduct)
                 {
-                    var ignoreproduct = new XElement("IgnoreProduct", new XAttribute("ID", productID));
-                    removeMsi.Add(ignoreproduct);
+                    var ignoreProductEle = new XElement("IgnoreProduct", new XAttribute("ID", productID));
+                    removeMsi.Add(ignoreProductEle);
                 }
-                xele.Add(removeMsi);
+                configurationEle.Add(removeMsi);
             }
 
             var appSettingsEle = new XElement("AppSettings");
@@ -308,7 +308,7 @@ namespace OfficeToolPlus.Office
 
             if (appSettingsEle.HasElements)
             {
-                xele.Add(appSettingsEle);
+                configurationEle.Add(appSettingsEle);
             }
 
             var extend = new XElement("Extend",
@@ -319,18 +319,18 @@ namespace OfficeToolPlus.Office
 
             if (extend.HasAttributes)
             {
-                xele.Add(extend);
+                configurationEle.Add(extend);
             }
 
             // The writer opens, and so creates or overwrites, the file only once the element tree is
             // built, so an exception during the build leaves the file as it was.
-            using var earlyexample = XmlWriter.Create(FilePath + "\\" + FileName, xws);
+            using var writer = XmlWriter.Create(FilePath + "\\" + FileName, writerSettings);
 
             // Saves through the writer so the BOM and indentation settings apply. The XML
             // declaration is omitted.
-            xele.Save(earlyexample);
-            earlyexample.Flush();
-            earlyexample.Close();
+            configurationEle.Save(writer);
+            writer.Flush();
+            writer.Close();
 
             #endregion 预处理 XElement
         }
@@ -350,7 +350,7 @@ namespace OfficeToolPlus.Office
                     {
                         // Older channel names are mapped to current ones on load. Any unknown
                         // value is kept as given.
-                        var OfficeChannel = new Dictionary<string, string>()
+                        var oldChannelNames = new Dictionary<string, string>()
                                 {
                                     {"Broad","SemiAnnual" },
                                     { "Targeted","SemiAnnualPreview" },
@@ -358,9 +358,9 @@ namespace OfficeToolPlus.Office
                                     { "Insiders","CurrentPreview" },
                                     { "InsiderFast","BetaChannel" }
                                 };
-                        if (OfficeChannel.ContainsKey(att.Value))
+                        if (oldChannelNames.ContainsKey(att.Value))
                         {
-                            Channel = OfficeChannel[att.Value];
+                            Channel = oldChannelNames[att.Value];
                         }
                         else
                         {
@@ -658,7 +658,7 @@ namespace OfficeToolPlus.Office
 
             LanguageData langInfo = LanguagesList.GetInfoByID(langID, fallback);
             installArgument.Add("culture", langInfo.ID);
-            installArgument.Add("lcid", langInfo.Num.ToString());
+            installArgument.Add("lcid", langInfo.LCID.ToString());
 
             if (ProductToAddList.Count != 0)
             {
@@ -819,18 +819,18 @@ namespace OfficeToolPlus.Office
             installArgument.Add("baseurl.16", baseurl);
             installArgument.Add("cdnbaseurl.16", AppData.OfficeCDNLink + ffn);
 
-            string InstallReg = string.Empty;
+            string argumentLine = string.Empty;
             foreach (KeyValuePair<string, string> element in installArgument)
             {
                 if(string.IsNullOrEmpty(element.Value))
                 {
                     throw new ArgumentException("Argument is empty or null.", element.Key);
                 }
-                InstallReg = InstallReg + " " + element.Key + "=" + element.Value;
+                argumentLine = argumentLine + " " + element.Key + "=" + element.Value;
             }
             // Removes the leading space added before the first pair. The dictionary is never empty
             // at this point, because deliverymechanism and platform are always added.
-            return InstallReg.Substring(1, InstallReg.Length - 1);
+            return argumentLine.Substring(1, argumentLine.Length - 1);
         }
 
     }

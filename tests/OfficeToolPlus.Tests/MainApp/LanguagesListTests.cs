@@ -11,7 +11,7 @@ public class LanguagesListTests
         var language = LanguagesList.GetInfoByID("FR-fr", "en-us")!;
 
         Assert.Equal("fr-fr", language.ID);
-        Assert.Equal(1036, language.Num);
+        Assert.Equal(1036, language.LCID);
         Assert.Equal(LanguageType.Full, language.Type);
     }
 
