@@ -38,29 +38,29 @@ namespace OfficeToolPlus.Functions
 
         private static long Seek(FileStream fs, string searchString, int startIndex)
         {
-            var s = searchString.ToCharArray();
-            long r = -1;
-            long m = startIndex;
-            long c = 0;
+            var searchChars = searchString.ToCharArray();
+            long foundPosition = -1;
+            long restartPosition = startIndex;
+            long matchedCount = 0;
             var originalPos = fs.Position;
-            int b;
-            while ((b = fs.ReadByte()) != -1)
+            int readByte;
+            while ((readByte = fs.ReadByte()) != -1)
             {
-                if ((ushort)b == s[c])
+                if (readByte == searchChars[matchedCount])
                 {
-                    if (m == -1 && c > 0 && (ushort)b == s[0]) { m = fs.Position; }
-                    if (c + 1 == s.Length) { r = fs.Position - s.Length; fs.Position = r; break; }
-                    c++;
+                    if (restartPosition == -1 && matchedCount > 0 && readByte == searchChars[0]) { restartPosition = fs.Position; }
+                    if (matchedCount + 1 == searchChars.Length) { foundPosition = fs.Position - searchChars.Length; fs.Position = foundPosition; break; }
+                    matchedCount++;
                 }
                 else
                 {
-                    if (m > -1) { fs.Position = m + 1; c = 1; m = -1; }
-                    else { c = 0; }
+                    if (restartPosition > -1) { fs.Position = restartPosition + 1; matchedCount = 1; restartPosition = -1; }
+                    else { matchedCount = 0; }
                 }
             }
 
-            if (r == -1) { fs.Position = originalPos; }
-            return r;
+            if (foundPosition == -1) { fs.Position = originalPos; }
+            return foundPosition;
         }
     }
 }

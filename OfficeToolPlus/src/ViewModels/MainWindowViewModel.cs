@@ -245,10 +245,10 @@ namespace OfficeToolPlus.ViewModels
 
             if (!ApplicationSettings.SaveConfigToLocal)
             {
-                var themehp = new WindowsThemeHelper();
+                var themeHelper = new WindowsThemeHelper();
                 // Without a locally saved config, a dark system setting overrides the theme before
                 // the theme is published below.
-                if (themehp.DarkModeEnabled) ApplicationSettings.AppTheme = "Dark.Gray";
+                if (themeHelper.DarkModeEnabled) ApplicationSettings.AppTheme = "Dark.Gray";
             }
 
             CurrentWindowState = ApplicationSettings.WindowStates;
@@ -278,8 +278,8 @@ namespace OfficeToolPlus.ViewModels
             }
             // Check app permissions
             _logger.LogMessage(Logger.LogLevel.Info, "Initialization", "Checking app permissions.");
-            var identity = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-            if (identity.IsInRole(WindowsBuiltInRole.Administrator))
+            var principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            if (principal.IsInRole(WindowsBuiltInRole.Administrator))
             {
                 _logger.LogMessage(Logger.LogLevel.Info, "Initialization", "Permissions is administrator.");
             }
@@ -505,7 +505,7 @@ namespace OfficeToolPlus.ViewModels
                     {
                         if (Environment.OSVersion.Version >= new Version(10, 0))
                         {
-                            var windowCompositor2 =
+                            var acrylicCompositor =
                                 new WindowAccentCompositor(Application.Current.MainWindow)
                                 {
                                     Color = System.Drawing.Color.FromArgb(0, 255, 255, 255),
@@ -531,10 +531,10 @@ namespace OfficeToolPlus.ViewModels
                     // When the program first loads, this configuration needs to set the image background
                     Task.Run(() =>
                         {
-                            string bwpLink = null;
+                            string bingWallpaperLink = null;
                             if (ApplicationSettings.Background == BackgroundType.Bing)
                             {
-                                bwpLink = BingWallpaper.GetWallpaper();
+                                bingWallpaperLink = BingWallpaper.GetWallpaper();
                             }
 
                             Application.Current.Dispatcher.Invoke(() =>
@@ -543,9 +543,9 @@ namespace OfficeToolPlus.ViewModels
                                 {
                                     // An empty link from Bing or an empty picture path clears the
                                     // image rather than throwing. The None type always clears it.
-                                    BackgroundImageSource = string.IsNullOrEmpty(bwpLink)
+                                    BackgroundImageSource = string.IsNullOrEmpty(bingWallpaperLink)
                                         ? null
-                                        : new BitmapImage(new Uri(bwpLink));
+                                        : new BitmapImage(new Uri(bingWallpaperLink));
                                 }
                                 else
                                 {
@@ -665,11 +665,11 @@ namespace OfficeToolPlus.ViewModels
                             _dialogService.ShowNotification(AppHelper.GetString("Message"),
                                 appUpdate.UpdateLog, true,
                                 NMessageIcon.Question, NButtons.OkCancel, NNormalButton.OK,
-                                p =>
+                                result =>
                                 {
                                     // Any answer other than Yes records a cancellation and passes
                                     // false to ApplyUpdate.
-                                    if (p.Result != ButtonResult.Yes)
+                                    if (result.Result != ButtonResult.Yes)
                                     {
                                         isUpdate = false;
                                         AnalyticsManager.Current.DefaultTracker.Send(HitBuilder

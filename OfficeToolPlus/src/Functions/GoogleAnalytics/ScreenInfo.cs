@@ -14,13 +14,13 @@ namespace OfficeToolPlus.Functions.GoogleAnalytics
         {
             get
             {
-                var PARENTHDC = GetDC(IntPtr.Zero); // 抓住桌面DC
+                var desktopDC = GetDC(IntPtr.Zero); // 抓住桌面DC
                 // 为了在大型显示器上获得正确的大小值，调用GetDeviceCaps获取DESKTOPVERTRES和DESKTOPHORZRES的大小
                 var size = new Size();
-                size.Width = GetDeviceCaps(PARENTHDC, DESKTOPHORZRES);
-                size.Height = GetDeviceCaps(PARENTHDC, DESKTOPVERTRES);
+                size.Width = GetDeviceCaps(desktopDC, DESKTOPHORZRES);
+                size.Height = GetDeviceCaps(desktopDC, DESKTOPVERTRES);
                 // The desktop DC must be released after use, otherwise each read leaks a DC.
-                ReleaseDC(IntPtr.Zero, PARENTHDC);
+                ReleaseDC(IntPtr.Zero, desktopDC);
                 return size;
             }
         }

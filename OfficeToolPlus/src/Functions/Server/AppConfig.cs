@@ -60,12 +60,12 @@ public class AppConfig
     /// </summary>
     public AppConfig()
     {
-        using var hklmKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
-        var pictureKey = hklmKey.OpenSubKey(
+        using var hkcuKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
+        var pictureKey = hkcuKey.OpenSubKey(
             "Software\\Microsoft\\Windows\\CurrentVersion\\AccountPicture");
         try
         {
-            var dicAllUsers =
+            var allUsersFolder =
                 new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
             if (pictureKey != null)
             {
@@ -83,16 +83,16 @@ public class AppConfig
             // UserPicture stays empty if neither exists.
             if (string.IsNullOrEmpty(UserPicture))
             {
-                if (File.Exists(dicAllUsers.FullName + "\\Microsoft\\User Account Pictures\\user.bmp"))
-                    UserPicture = dicAllUsers.FullName + "\\Microsoft\\User Account Pictures\\user.bmp";
-                else if (File.Exists(dicAllUsers.FullName + "\\Microsoft\\User Account Pictures\\user.png"))
-                    UserPicture = dicAllUsers.FullName + "\\Microsoft\\User Account Pictures\\user.png";
+                if (File.Exists(allUsersFolder.FullName + "\\Microsoft\\User Account Pictures\\user.bmp"))
+                    UserPicture = allUsersFolder.FullName + "\\Microsoft\\User Account Pictures\\user.bmp";
+                else if (File.Exists(allUsersFolder.FullName + "\\Microsoft\\User Account Pictures\\user.png"))
+                    UserPicture = allUsersFolder.FullName + "\\Microsoft\\User Account Pictures\\user.png";
             }
 
             // CreateSubKey reuses the pictureKey variable, so the finally block closes this key.
             // The AccountPicture key opened earlier is closed first.
             pictureKey?.Close();
-            pictureKey = hklmKey.CreateSubKey("Software\\OfficeToolPlus");
+            pictureKey = hkcuKey.CreateSubKey("Software\\OfficeToolPlus");
             if (pictureKey != null)
             {
                 try
@@ -123,14 +123,14 @@ public class AppConfig
                     Blur = Convert.ToDouble(pictureKey.GetValue("Blur", Blur));
                     // A saved Minimized state is ignored, so the window never starts minimized.
                     if (Enum.TryParse(pictureKey.GetValue("WindowStates", WindowStates).ToString(), true,
-                            out WindowState singleWindowStates) && singleWindowStates != WindowState.Minimized)
-                        WindowStates = singleWindowStates;
+                            out WindowState storedWindowState) && storedWindowState != WindowState.Minimized)
+                        WindowStates = storedWindowState;
                 }
                 catch
                 {
                     // Any unreadable value deletes the whole settings key, so the next run starts
                     // from defaults and a new ClientID.
-                    hklmKey.DeleteSubKeyTree("Software\\OfficeToolPlus", false);
+                    hkcuKey.DeleteSubKeyTree("Software\\OfficeToolPlus", false);
                 }
 
                 // Blur is capped at 20 whichever path set it. No lower bound is applied.
@@ -163,10 +163,10 @@ public class AppConfig
     /// </summary>
     private static string GetLink()
     {
-        foreach (var s in AppData.DataList)
+        foreach (var serverUrl in AppData.DataList)
         {
             var serverList = string.Empty;
-            if (!ServerRequest.GetStringFromWeb(s, out serverList, 5000) || string.IsNullOrEmpty(serverList))
+            if (!ServerRequest.GetStringFromWeb(serverUrl, out serverList, 5000) || string.IsNullOrEmpty(serverList))
             {
                 continue;
             }
@@ -220,14 +220,14 @@ public class AppConfig
     /// </summary>
     public void GetInfo()
     {
-        var serverList = GetLink();
-        if (string.IsNullOrEmpty(serverList))
+        var infoLink = GetLink();
+        if (string.IsNullOrEmpty(infoLink))
         {
             throw new Exception(AppData.GetResource("ServerUnavailable"));
         }
             
         using var wc = new WebClient { Encoding = System.Text.Encoding.UTF8 };
-        var stringReader = new StringReader(wc.DownloadString(serverList));
+        var stringReader = new StringReader(wc.DownloadString(infoLink));
         var root = XElement.Load(stringReader);
         var notices = from temp in root.Elements("Notice")
             select temp;
@@ -320,8 +320,8 @@ public class AppConfig
     {
         try
         {
-            using var hklmKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
-            using var subKey = hklmKey.CreateSubKey("Software\\OfficeToolPlus");
+            using var hkcuKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
+            using var subKey = hkcuKey.CreateSubKey("Software\\OfficeToolPlus");
             subKey.SetValue("FirstRun", ShowEULA);
             // Stored as UTC text and read back by DateTime.TryParse in the constructor.
             subKey.SetValue("LastRun", DateTime.UtcNow.ToString());

@@ -278,7 +278,7 @@ public class AppUpdate : IDisposable
             {
                 var tag_name = string.Empty;
                 var html_url = string.Empty;
-                var created_at = string.Empty;
+                var published_at = string.Empty;
                 var draft = false;
                 var prerelease = false;
                 JsonDocumentOptions options = new()
@@ -298,7 +298,7 @@ public class AppUpdate : IDisposable
                     if (element.NameEquals("html_url")) html_url = element.Value.GetString();
                     if (element.NameEquals("draft")) draft = element.Value.GetBoolean();
                     if (element.NameEquals("prerelease")) prerelease = element.Value.GetBoolean();
-                    if (element.NameEquals("published_at")) created_at = element.Value.GetDateTime().ToString();
+                    if (element.NameEquals("published_at")) published_at = element.Value.GetDateTime().ToString();
                 }
 
                 wc.Dispose();
@@ -310,7 +310,7 @@ public class AppUpdate : IDisposable
                 {
                     SourceLink = html_url;
                     UpdateLog =
-                        $"{AppData.GetResource("Version")} {Application.ResourceAssembly.GetName().Version} -> {tag_name}\n{AppData.GetResource("CheckVersionCreatedTimeUTC")} {created_at}";
+                        $"{AppData.GetResource("Version")} {Application.ResourceAssembly.GetName().Version} -> {tag_name}\n{AppData.GetResource("CheckVersionCreatedTimeUTC")} {published_at}";
                     return true;
                 }
 

@@ -25,7 +25,7 @@ namespace OfficeToolPlus.Functions.Server
 
             // The download runs on its own thread so the caller can stop waiting after the timeout
             // without cancelling the request.
-            var thread = new Thread(h =>
+            var thread = new Thread(_ =>
             {
                 try
                 {
@@ -75,7 +75,7 @@ namespace OfficeToolPlus.Functions.Server
             });
 
             thread.Start();
-            var x = resetEvent.WaitOne(millisecondsTimeout);
+            var finished = resetEvent.WaitOne(millisecondsTimeout);
             lock (resetEvent)
             {
                 resetEvent.Close();
@@ -83,7 +83,7 @@ namespace OfficeToolPlus.Functions.Server
 
             // On timeout this reads whatever the thread has set so far, normally still empty.
             outputString = outString;
-            return x;
+            return finished;
         }
 
         /// <summary>
