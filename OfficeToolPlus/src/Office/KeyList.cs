@@ -25,12 +25,11 @@ namespace OfficeToolPlus.Office
             foreach (var property in type.GetProperties())
                 if (property.Name.Equals(productID, StringComparison.OrdinalIgnoreCase))
                 {
-                    var type2 = type;
                     // The second lookup uses the exact name just found, so its case-sensitive
                     // match cannot fail. The property is static, so the object passed to GetValue
                     // is ignored. Every property here is an initialized string, which is what the
                     // null-forgiving operators rely on.
-                    return type2.GetProperty(property.Name)!.GetValue(string.Empty)!.ToString()!;
+                    return type.GetProperty(property.Name)!.GetValue(string.Empty)!.ToString()!;
                 }
             // Callers receive empty text rather than null and must treat it as "no key for this
             // edition".

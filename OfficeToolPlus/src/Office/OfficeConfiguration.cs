@@ -114,7 +114,6 @@ namespace OfficeToolPlus.Office
                                     ExcludeApps = crRegistryKey.GetValue(productid + ".ExcludedApps", string.Empty)
                                         .ToString()
                                         .Split(",")
-                                        .ToList()
                                         .Where(p => !string.IsNullOrEmpty(p))
                                         .ToList(),
                                     Version = crRegistryKey.GetValue("VersionToReport", "undefined").ToString()
@@ -126,10 +125,6 @@ namespace OfficeToolPlus.Office
                         // The same language can appear under several products, so duplicates are
                         // removed here.
                         Languages = Languages.Distinct().ToList();
-                    }
-                    catch
-                    {
-                        throw;
                     }
                     finally
                     {

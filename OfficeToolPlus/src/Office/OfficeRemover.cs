@@ -70,7 +70,7 @@ namespace OfficeToolPlus.Office
                 FileName = "powershell",
                 Arguments = "Get-AppxPackage -name \"Microsoft.Office.Desktop\" | Remove-AppxPackage"
             };
-            process.OutputDataReceived += new DataReceivedEventHandler(Process_OutputDataReceived);
+            process.OutputDataReceived += Process_OutputDataReceived;
             process.Start();
             // BeginOutputReadLine must come after Start, and reading asynchronously keeps a full
             // output pipe from blocking the child before WaitForExit returns.
@@ -100,8 +100,8 @@ namespace OfficeToolPlus.Office
             // start one.
             using (Process process = new Process { StartInfo = new ProcessStartInfo { UseShellExecute = false, RedirectStandardOutput = true, CreateNoWindow = true } })
             {
-                process.OutputDataReceived += new DataReceivedEventHandler(Process_OutputDataReceived);
-                System.Collections.Generic.List<string> services = new System.Collections.Generic.List<string>(15)
+                process.OutputDataReceived += Process_OutputDataReceived;
+                List<string> services = new List<string>(15)
                 {
                     "delete Clicktorunsvc",
                     "delete ose",
@@ -117,7 +117,7 @@ namespace OfficeToolPlus.Office
                     process.CancelOutputRead();
                 }
 
-                System.Collections.Generic.List<string> tasks = new System.Collections.Generic.List<string>(15)
+                List<string> tasks = new List<string>(15)
                 {
                     "\"\\Microsoft\\Office\\Office Automatic Updates\"",
                     "\"\\Microsoft\\Office\\Office Subscription Maintenance\"",
@@ -343,7 +343,7 @@ namespace OfficeToolPlus.Office
             // Gives explorer time to exit and release its file handles before the deletions start.
             Thread.Sleep(1000);
 
-            System.Collections.Generic.List<string> path = new System.Collections.Generic.List<string>(5) { programFiles.FullName + "\\Microsoft Office", programFiles.FullName + "\\Microsoft Office 16", programFiles.FullName + "\\Microsoft Office 15", commonFiles.FullName + "\\microsoft shared\\ClickToRun", programData.FullName + "\\Microsoft\\ClickToRun", programData.FullName + "\\Microsoft\\Office", commonFiles.FullName + "\\Microsoft Shared\\Office16", commonFiles.FullName + "\\Microsoft Shared\\Source Engine", commonFiles.FullName + "\\Microsoft Shared\\Office15", commonFiles.FullName + "\\Microsoft Shared\\Office14", commonFiles.FullName + "\\Microsoft Shared\\Office12", commonFiles.FullName + "\\Microsoft Shared\\Office11" };
+            List<string> path = new List<string>(5) { programFiles.FullName + "\\Microsoft Office", programFiles.FullName + "\\Microsoft Office 16", programFiles.FullName + "\\Microsoft Office 15", commonFiles.FullName + "\\microsoft shared\\ClickToRun", programData.FullName + "\\Microsoft\\ClickToRun", programData.FullName + "\\Microsoft\\Office", commonFiles.FullName + "\\Microsoft Shared\\Office16", commonFiles.FullName + "\\Microsoft Shared\\Source Engine", commonFiles.FullName + "\\Microsoft Shared\\Office15", commonFiles.FullName + "\\Microsoft Shared\\Office14", commonFiles.FullName + "\\Microsoft Shared\\Office12", commonFiles.FullName + "\\Microsoft Shared\\Office11" };
             // On 64-bit Windows a 32-bit process gets the x86 folders from ProgramFiles and
             // CommonProgramFiles, so the native 64-bit folders are added from the W6432 variables.
             if (Environment.Is64BitOperatingSystem)
@@ -360,7 +360,7 @@ namespace OfficeToolPlus.Office
                 path.Add(commonFilesX64.FullName + "\\Microsoft Shared\\Source Engine");
             }
 
-            System.Collections.Generic.List<string> namelist = new System.Collections.Generic.List<string>()
+            List<string> namelist = new List<string>()
             {
                 "Access",
                 "Excel",
@@ -421,9 +421,9 @@ namespace OfficeToolPlus.Office
         /// Reads only the 64-bit view of the per-machine installer data under the SYSTEM SID. Any
         /// exception is reported and yields the list gathered so far, possibly empty.
         /// </summary>
-        private System.Collections.Generic.List<string> GetMSIPackages(string productName)
+        private List<string> GetMSIPackages(string productName)
         {
-            System.Collections.Generic.List<string> packages = new System.Collections.Generic.List<string>(2);
+            List<string> packages = new List<string>(2);
             try
             {
                 using RegistryKey lmbase = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
@@ -457,9 +457,8 @@ namespace OfficeToolPlus.Office
         /// Deletes files first, then recurses into subfolders, then removes the folder itself.
         /// Every failure is reported and the remaining entries are still tried.
         /// </summary>
-        private void DeleteFilesByPath(DirectoryInfo path)
+        private void DeleteFilesByPath(DirectoryInfo targetPath)
         {
-            DirectoryInfo targetPath = path;
             FileInfo[] files = targetPath.GetFiles();
             foreach (FileInfo file in files)
             {

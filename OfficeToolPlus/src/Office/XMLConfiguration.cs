@@ -174,7 +174,7 @@ namespace OfficeToolPlus.Office
                      // de-duplicated.
                      var prodEle = new XElement("Product",
                                 new XAttribute("ID", product.ProductID),
-                                from el in languageHolder.Elements() select el);
+                                languageHolder.Elements());
 
                     foreach (var excludeApp in product.ExcludeApps.Where(id => !string.IsNullOrEmpty(id)))
                     {
@@ -222,7 +222,7 @@ namespace OfficeToolPlus.Office
 
                         var prodEle = new XElement("Product",
                             new XAttribute("ID", product.ProductID),
-                            from el in languageHolder.Elements() select el);
+                            languageHolder.Elements());
 
                         removeEle.Add(prodEle);
                     }
@@ -312,7 +312,7 @@ namespace OfficeToolPlus.Office
             }
 
             var extend = new XElement("Extend",
-                                    new XAttribute("Module", DeployModule == 0 ? (object)false : DeployModule),
+                                    new XAttribute("Module", DeployModule == 0 ? false : DeployModule),
                                     new XAttribute("CreateShortcuts", DeployCreateShortcuts),
                                     new XAttribute("InstalliSlide", DeployiSlide));
             extend = new XElement("Extend", extend.Attributes().Where(el => (!el.Value.Equals("false", StringComparison.OrdinalIgnoreCase))));
@@ -337,8 +337,7 @@ namespace OfficeToolPlus.Office
 
         public void LoadXMLFile(XElement loadxml)
         {
-            IEnumerable<XElement> XMLAdd = from el in loadxml.Elements("Add") select el;
-            foreach (var xele in XMLAdd)
+            foreach (var xele in loadxml.Elements("Add"))
             {
                 foreach (var att in xele.Attributes())
                 {
@@ -398,8 +397,7 @@ namespace OfficeToolPlus.Office
                         OfficeMgmtCOM = (bool)att;
                     }
                 }
-                IEnumerable<XElement> ProEle = from el in xele.Elements("Product") select el;
-                foreach (var proEle in ProEle)
+                foreach (var proEle in xele.Elements("Product"))
                 {
                     // Every Product element must have an ID, and every Language and ExcludeApp
                     // element must too. A missing one throws NullReferenceException.
@@ -409,21 +407,20 @@ namespace OfficeToolPlus.Office
                     List<string> languageIDs = new List<string>();
                     List<string> excludeApps = new List<string>();
 
-                    IEnumerable<XElement> LangEle = from el in proEle.Elements() select el;
-                    foreach (var langEle in LangEle)
+                    foreach (var childEle in proEle.Elements())
                     {
-                        if (langEle.Name.LocalName.Equals("Language", StringComparison.OrdinalIgnoreCase))
+                        if (childEle.Name.LocalName.Equals("Language", StringComparison.OrdinalIgnoreCase))
                         {
-                            languageIDs.Add(langEle.Attribute("ID").Value);
+                            languageIDs.Add(childEle.Attribute("ID").Value);
 
-                            if (langEle.Attribute("ID").Value.Equals("MatchOS", StringComparison.OrdinalIgnoreCase) && langEle.Attribute("Fallback") != null)
+                            if (childEle.Attribute("ID").Value.Equals("MatchOS", StringComparison.OrdinalIgnoreCase) && childEle.Attribute("Fallback") != null)
                             {
-                                FallbackLanguage = langEle.Attribute("Fallback").Value;
+                                FallbackLanguage = childEle.Attribute("Fallback").Value;
                             }
                         }
-                        else if (langEle.Name.LocalName.Equals("ExcludeApp", StringComparison.OrdinalIgnoreCase))
+                        else if (childEle.Name.LocalName.Equals("ExcludeApp", StringComparison.OrdinalIgnoreCase))
                         {
-                            excludeApps.Add(langEle.Attribute("ID").Value);
+                            excludeApps.Add(childEle.Attribute("ID").Value);
                         }
                     }
 
@@ -451,8 +448,7 @@ namespace OfficeToolPlus.Office
                 }
             }
 
-            IEnumerable<XElement> XMLDisplay = from el in loadxml.Elements("Display") select el;
-            foreach (var xele in XMLDisplay)
+            foreach (var xele in loadxml.Elements("Display"))
             {
                 // Only Level="None" sets the flag. Any other level leaves DisplayLevel as it was.
                 if (xele.Attribute("Level") != null && xele.Attribute("Level").Value.Equals("None", StringComparison.OrdinalIgnoreCase))
@@ -466,8 +462,7 @@ namespace OfficeToolPlus.Office
                 }
             }
 
-            IEnumerable<XElement> XMLProperty = from el in loadxml.Elements("Property") select el;
-            foreach (var xele in XMLProperty)
+            foreach (var xele in loadxml.Elements("Property"))
             {
                 PropertyList.Add(new PropertyData()
                 {
@@ -476,8 +471,7 @@ namespace OfficeToolPlus.Office
                 });
             }
 
-            IEnumerable<XElement> XMLUpdate = from el in loadxml.Elements("Updates") select el;
-            foreach (var xele in XMLUpdate)
+            foreach (var xele in loadxml.Elements("Updates"))
             {
                 foreach (var att in xele.Attributes())
                 {
@@ -504,14 +498,12 @@ namespace OfficeToolPlus.Office
                 }
             }
 
-            IEnumerable<XElement> XMLInfo = from el in loadxml.Elements("Info") select el;
-            foreach (var xele in XMLInfo)
+            foreach (var xele in loadxml.Elements("Info"))
             {
                 Description = xele.Attribute("Description").Value;
             }
 
-            IEnumerable<XElement> XMLRemove = from el in loadxml.Elements("RemoveMSI") select el;
-            foreach (var xele in XMLRemove)
+            foreach (var xele in loadxml.Elements("RemoveMSI"))
             {
                 RemoveMSI = true;
                 foreach (var ele in xele.Elements())
@@ -523,8 +515,7 @@ namespace OfficeToolPlus.Office
                 }
             }
 
-            IEnumerable<XElement> XMLAppSettings = from el in loadxml.Elements("AppSettings") select el;
-            foreach (var xele in XMLAppSettings)
+            foreach (var xele in loadxml.Elements("AppSettings"))
             {
                 foreach (var appele in xele.Elements())
                 {
@@ -556,8 +547,7 @@ namespace OfficeToolPlus.Office
                 }
             }
 
-            IEnumerable<XElement> XMLExtend = from el in loadxml.Elements("Extend") select el;
-            foreach (var xele in XMLExtend)
+            foreach (var xele in loadxml.Elements("Extend"))
             {
                 if (xele.Attribute("Module") != null)
                 {

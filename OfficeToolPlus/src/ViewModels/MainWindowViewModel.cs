@@ -512,7 +512,7 @@ namespace OfficeToolPlus.ViewModels
                                     IsEnabled = ApplicationSettings.Background ==
                                                 BackgroundType.AcrylicWithImage
                                         ? true
-                                        : (bool?)null
+                                        : null
                                 };
 
 

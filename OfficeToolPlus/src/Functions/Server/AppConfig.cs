@@ -174,9 +174,7 @@ public class AppConfig
             var serverLanguage = string.Empty;
             var serverUri = string.Empty;
             var root = XElement.Load(new StringReader(serverList));
-            var serverAll = from el in root.Elements("Server")
-                select el;
-            foreach (var el in serverAll)
+            foreach (var el in root.Elements("Server"))
             {
                 // Picks the Language element whose ID matches the UI culture, ignoring case.
                 // Throws if a Language element has no ID attribute.
@@ -229,17 +227,13 @@ public class AppConfig
         using var wc = new WebClient { Encoding = System.Text.Encoding.UTF8 };
         var stringReader = new StringReader(wc.DownloadString(infoLink));
         var root = XElement.Load(stringReader);
-        var notices = from temp in root.Elements("Notice")
-            select temp;
         // Only the last Notice element is kept.
-        foreach (var notice in notices)
+        foreach (var notice in root.Elements("Notice"))
         {
             NoticeContent = notice.Element("Message")!.Value;
         }
 
-        var appLaunchers = from el in root.Elements("AppLauncher")
-                           select el;
-        foreach (var el in appLaunchers)
+        foreach (var el in root.Elements("AppLauncher"))
         {
             var appName = string.Empty;
             var appIcon = string.Empty;
@@ -261,9 +255,7 @@ public class AppConfig
 
         // Duplicate tip names throw ArgumentException, assuming AppHelpContent is a dictionary.
         AppData.AppHelpContent.Clear();
-        var pageTips = from temp in root.Elements("PageTip")
-                       select temp;
-        foreach (var tip in pageTips.Elements())
+        foreach (var tip in root.Elements("PageTip").Elements())
         {
             AppData.AppHelpContent.Add(tip.Name.LocalName, tip.Value);
         }
@@ -272,9 +264,7 @@ public class AppConfig
         // A stored user background takes precedence, so server images load only when none is set.
         if (string.IsNullOrEmpty(ImageLink))
         {
-            var backgrounds = from temp in root.Elements("BackgroundImage")
-                              select temp;
-            foreach (var background in backgrounds)
+            foreach (var background in root.Elements("BackgroundImage"))
             {
                 ImageLink = background.Attribute("Path")!.Value;
                 if (background.Element("Info") != null)
@@ -293,9 +283,7 @@ public class AppConfig
                 stringReader = new StringReader(
                     wc.DownloadString("https://www.bing.com/HPImageArchive.aspx?idx=0&n=1"));
                 root = XElement.Load(stringReader);
-                var rootAll = from el in root.Elements("image")
-                              select el;
-                foreach (var el in rootAll)
+                foreach (var el in root.Elements("image"))
                 {
                     // The image url element holds a relative path, so it is joined to the Bing
                     // host.

@@ -94,9 +94,7 @@ public class AppUpdate : IDisposable
             var serverLanguage = string.Empty;
             var serverUri = string.Empty;
             var root = XElement.Load(new StringReader(serverList));
-            var serverUpdate = from el in root.Elements("Update")
-                select el;
-            foreach (var el in serverUpdate)
+            foreach (var el in root.Elements("Update"))
             {
                 foreach (var att in el.Attributes())
                 {
@@ -116,7 +114,7 @@ public class AppUpdate : IDisposable
                     else if (att.Name.ToString().Equals("Type", StringComparison.OrdinalIgnoreCase))
                     {
                         // The match is case-sensitive, and an unknown name throws.
-                        UpdateServerType = (ServerType)Enum.Parse(typeof(ServerType), att.Value);
+                        UpdateServerType = Enum.Parse<ServerType>(att.Value);
                     }
                     else if (att.Name.ToString().Equals("Version", StringComparison.OrdinalIgnoreCase))
                     {
@@ -154,9 +152,7 @@ public class AppUpdate : IDisposable
             if (UpdateServerType == ServerType.Unknown) continue;
             // Only Server and Web sources read the Server elements for the update log link.
             if (UpdateServerType != ServerType.Server && UpdateServerType != ServerType.Web) continue;
-            var serverAll = from el in root.Elements("Server")
-                select el;
-            foreach (var element in serverAll)
+            foreach (var element in root.Elements("Server"))
             {
                 foreach (var attribute in from e in element.Elements("Language")
                          where e.Attribute("ID")!.Value.Equals(AppData.GetResource("Culture"),
@@ -202,9 +198,7 @@ public class AppUpdate : IDisposable
                 using (var stringReader = new StringReader(wc.DownloadString(UpdateLink)))
                 {
                     var root = XElement.Load(stringReader);
-                    var fileLists = from el in root.Elements("FileList")
-                        select el;
-                    foreach (var list in fileLists)
+                    foreach (var list in root.Elements("FileList"))
                     {
                         // Missing flags default to false. A value that is not a boolean throws.
                         var mainModule = list.Attribute("IsMainModule") != null && (bool)list.Attribute("IsMainModule")!;
